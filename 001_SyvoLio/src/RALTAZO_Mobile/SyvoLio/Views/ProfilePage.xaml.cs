@@ -1,0 +1,30 @@
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+using SyvoLio.Utility;
+
+namespace SyvoLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProfilePage : ContentPage
+    {
+        public ProfilePage()
+        {
+            InitializeComponent();
+            On<iOS>().SetUseSafeArea(true);
+        }
+
+        protected override void OnAppearing()
+        {
+            ExtensionUtility.isMasterPageOpened = true;
+            base.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            ExtensionUtility.isMasterPageOpened = false;
+            base.OnDisappearing();
+        }
+    }
+}

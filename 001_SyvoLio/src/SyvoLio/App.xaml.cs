@@ -1,0 +1,130 @@
+using SyvoLio.Models;
+using SyvoLio.Services;
+using SyvoLio.Utility;
+using Prism;
+using Prism.Ioc;
+using Prism.Unity;
+using System;
+using System.IO;
+using Microsoft.AppCenter.Crashes;
+using Xamarin.Forms;
+using Plugin.DeviceInfo;
+using SyvoLio.Resources;
+using Xamarin.Essentials;
+using Xamarin.Forms.Xaml;
+
+namespace SyvoLio
+{
+    public partial class App : PrismApplication
+    {
+        public static int screenWidth;
+        public static bool IsUserLoggedIn = false;
+        public App() : this(null) { }
+        private DateTime? SleepTime;
+        public App(IPlatformInitializer initializer) : base(initializer) { }
+
+        protected override async void OnInitialized()
+        {
+            InitializeComponent();
+            VersionTracking.Track();
+            await NavigationService.NavigateAsync("LoginPage");
+            RemovePhiFiles();
+
+        }
+
+        private static void RemovePhiFiles()
+        {
+            try
+            {
+                RemoveFilesFromDirectory(Path.GetTempPath(), true);
+                RemoveFilesFromDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), true);
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
+        }
+
+        private static void RemoveFilesFromDirectory(string folderPath, bool includeSubdirectories = false)
+        {
+            try
+            {
+                var files = Directory.GetFiles(folderPath);
+                foreach (var file in files)
+                {
+                    if (file.EndsWith(".jpeg", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".jpg", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".png", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".tif", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".tiff", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".gif", StringComparison.CurrentCultureIgnoreCase) ||
+                        file.EndsWith(".pdf", StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        File.Delete(file);
+                    }
+                }
+                if (includeSubdirectories)
+                {
+                    var subFolders = Directory.GetDirectories(folderPath);
+                    foreach (var subFolder in subFolders)
+                    {
+                        RemoveFilesFromDirectory(subFolder, includeSubdirectories);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
+        }
+
+        protected override void OnSleep()
+        {
+            base.OnSleep();
+            SleepTime = DateTime.Now;
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (SleepTime != null && DateTime.Now.Subtract((DateTime)SleepTime) > TimeSpan.FromSeconds(600))
+            {
+                LogOutUser();
+            }
+            MessagingCenter.Send<string>("true", "UpdatePage");
+
+        }
+
+        public static void LogOutUser(bool isForceClose = false)
+        {
+            try
+            {
+                if (IsUserLoggedIn)
+                {
+                    if (isForceClose)
+                        MessagingCenter.Send<string>("force_close", "Timeout");
+                    else
+                        MessagingCenter.Send<string>("true", "Timeout");
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.StackTrace);
+                Crashes.TrackError(ex);
+                Crashes.TrackError(ex.InnerException);
+            }
+        }
+
+        public static void SetBiometricText(bool isFaceId)
+        {
+            Constants.BIOMETRIC_TITLE_IOS = isFaceId ? AppResources.Face_Title : AppResources.Touch_Title;
+            Constants.BIOMETRIC_MSG_IOS = isFaceId ? AppResources.Face_Msg : AppResources.Touch_Msg;            
+        }
+
+    }
+}
