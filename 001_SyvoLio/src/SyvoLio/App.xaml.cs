@@ -12,6 +12,12 @@ using Plugin.DeviceInfo;
 using SyvoLio.Resources;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
+using Acr.UserDialogs;
+using Prism.Logging;
+using SyvoLio.Interfaces;
+using SyvoLio.Loggers;
+using SyvoLio.ViewModels;
+using SyvoLio.Views;
 
 namespace SyvoLio
 {
@@ -30,6 +36,38 @@ namespace SyvoLio
             await NavigationService.NavigateAsync("LoginPage");
             RemovePhiFiles();
 
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<MasterPage>();
+            containerRegistry.RegisterForNavigation<TabbarPage>();
+            containerRegistry.RegisterForNavigation<HomeDetailPage>();
+            containerRegistry.RegisterForNavigation<AccountDetailPage>();
+            containerRegistry.RegisterForNavigation<TransactionDetailPage>();
+            containerRegistry.RegisterForNavigation<TransactionFilterPage>();
+            containerRegistry.RegisterForNavigation<SubmitDocumentPage, SubmitDocumentViewModel>();
+            containerRegistry.RegisterForNavigation<ClaimReviewPage>();
+            containerRegistry.RegisterForNavigation<MessageDetailPage>();
+            containerRegistry.RegisterForNavigation<ProfilePage>();
+            containerRegistry.RegisterForNavigation<UsingMyAccountPage>();
+            containerRegistry.RegisterForNavigation<UsingAccountURLPage>();
+            containerRegistry.RegisterForNavigation<ContactUsPage>();
+            containerRegistry.RegisterForNavigation<FeedbackPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<ViewStatementPage>();
+            containerRegistry.RegisterForNavigation<Views.Popup.RGPopupPage>();
+            containerRegistry.RegisterDialog<DialoguePage, DialoguePageViewModel>();
+
+            containerRegistry.RegisterInstance<IUserDialogs>(UserDialogs.Instance);
+            containerRegistry.RegisterSingleton<ILogger, AppCenterLogger>();
+            containerRegistry.Register<IDocumentService, DocumentService>();
+            // RestService asks for IOpenIDOperation and OpenIDOperation for IRestService: the sign-in operation gets a
+            // RestService of its own, made without one, and the app's RestService gets that sign-in operation.
+            containerRegistry.RegisterInstance<IOpenIDOperation>((OpenIDOperation)Container.Resolve(typeof(OpenIDOperation), (typeof(IRestService), new RestService())));
+            containerRegistry.RegisterSingleton<IRestService, RestService>();
         }
 
         private static void RemovePhiFiles()

@@ -12,6 +12,8 @@ namespace SyvoLio.Views
         public AccountDetailPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(accountDetailsStack, new DataTemplate(CreatePropertyRow));
+            BindableLayout.SetItemTemplate(messagesStack, LoadDataTemplate());
         }
 
         private object CreatePropertyRow()

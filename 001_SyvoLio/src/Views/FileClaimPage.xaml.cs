@@ -1,16 +1,9 @@
 using System;
-using System.Linq;
+using System.Threading.Tasks;
 using SyvoLio.Controls;
-using SyvoLio.Models;
-using SyvoLio.Resources;
-using SyvoLio.Utility;
-using SyvoLio.Utility.CustomControl;
 using SyvoLio.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
-using SyvoLio.Utility.Analytics;
-using SyvoLio.Utility.Analytics.Events;
-using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
@@ -18,12 +11,6 @@ namespace SyvoLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FileClaimPage : ContentView
     {
-        public FileClaimPage ()
-        {
-            InitializeComponent ();
-            providerListView.ItemTemplate = CreateProviderItemTemplate();
-        }
-
         private static DataTemplate CreateProviderItemTemplate()
         {
             return new DataTemplate(() =>
@@ -290,6 +277,28 @@ namespace SyvoLio.Views
             {
             }
         }
+        private Task RemoveAttachment(AttachmentData attachment)
+        {
+            (BindingContext as TabbarPageViewModel)?.AttachmentDeleteCommand.Execute(attachment);
+            return Task.CompletedTask;
+        }
+
+        private Task DoOpen(AttachmentData attachment)
+        {
+            (BindingContext as TabbarPageViewModel)?.AttachmentCommand.Execute(attachment);
+            return Task.CompletedTask;
+        }
+
+        private Task TakePhoto()
+        {
+            return (BindingContext as TabbarPageViewModel)?.ExecuteAddAttachmentCommand() ?? Task.CompletedTask;
+        }
+
+        private Task AttachFile(AttachmentData attachment)
+        {
+            return (BindingContext as TabbarPageViewModel)?.ExecuteAddAttachmentCommand() ?? Task.CompletedTask;
+        }
+
         private async void RemoveAttachmentLbl_Tapped(object sender, EventArgs e)
         {
             try

@@ -1,13 +1,8 @@
 using System;
-using System.Net.Http;
 using SyvoLio.Interfaces;
 using SyvoLio.Utility;
 using SyvoLio.ViewModels;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using Newtonsoft.Json;
-using Prism.Common;
-using Prism.Navigation.TabbedPages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
@@ -18,13 +13,6 @@ namespace SyvoLio.Views
     public partial class MasterPage : MasterDetailPage, IViewEvent
     {
         private bool isPickerChangedByApp = false;
-
-        public MasterPage()
-        {
-            InitializeComponent();
-
-            this.IsPresentedChanged += MasterPageChanged;
-        }
 
         void MasterPageChanged(object sender, EventArgs e)
         {

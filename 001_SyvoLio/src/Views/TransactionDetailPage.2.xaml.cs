@@ -1,7 +1,4 @@
-using SyvoLio.Models;
-using SyvoLio.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
 {

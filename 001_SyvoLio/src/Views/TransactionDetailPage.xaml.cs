@@ -1,22 +1,10 @@
 using System;
 namespace SyvoLio.Views
 {
-    using Microsoft.AppCenter.Analytics;
     using Microsoft.AppCenter.Crashes;
     using SyvoLio.ViewModels;
-    using Newtonsoft.Json;
-    using Plugin.DeviceInfo;
-    using Plugin.Media;
-    using Plugin.Media.Abstractions;
-    using Rg.Plugins.Popup.Extensions;
     using System.Collections.Generic;
-    using System.Diagnostics;
-    using System.Linq;
-    using System.Net.Http;
-    using IdentityModel.OidcClient;
-    using Xamarin.Essentials;
     using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
     using Xamarin.Forms.PlatformConfiguration;
 
     public partial class TransactionDetailPage : ContentPage
@@ -24,6 +12,7 @@ namespace SyvoLio.Views
         public TransactionDetailPage()
         {
             InitializeComponent();
+            paymentList.ItemTemplate = CreateTransactionItemTemplate();
             Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(this.On<iOS>(), true);
             
         }

@@ -1,13 +1,5 @@
-using SyvoLio.Views;
-using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Events;
-using System.Net.Http.Headers;
-using UserDialogs = Acr.UserDialogs.UserDialogs;
 
-using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
@@ -28,6 +20,8 @@ namespace SyvoLio.Views
             Detail = new NavigationPage(page) { BarBackgroundColor= (Color)App.Current.Resources["NavigationBarTextColor"] };
             
             companyPicker.ItemsSource = page.tabbar;
+
+            this.IsPresentedChanged += MasterPageChanged;
         }
       
 

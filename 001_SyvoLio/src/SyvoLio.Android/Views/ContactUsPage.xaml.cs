@@ -10,11 +10,6 @@ namespace SyvoLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContactUsPage : ContentPage
     {
-        public ContactUsPage()
-        {
-            InitializeComponent();
-        }
-
         private void MsgEditorTextChanged(object sender, TextChangedEventArgs e)
         {
             var editor = (Editor)sender;
@@ -80,7 +75,7 @@ namespace SyvoLio.Views
             var viewModel = this.BindingContext as ContactUsPageViewModel;
             if (viewModel.SubmitCommand.CanExecute(null))
             {
-                viewModel.Message = msgeditor.Text;
+                viewModel.MsgBody = msgeditor.Text;
                 viewModel.SubmitCommand.Execute(null);
             }
         }
@@ -88,7 +83,7 @@ namespace SyvoLio.Views
         private async void TypePickerFocused(object sender, FocusEventArgs e)
         {
             var viewModel = this.BindingContext as ContactUsPageViewModel;
-            await viewModel.LoadLinkedTransType();
+            viewModel.LoadTypeLabel();
         }
 
         protected override void OnAppearing()

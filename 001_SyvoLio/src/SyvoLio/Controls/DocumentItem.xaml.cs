@@ -1,5 +1,3 @@
-using SyvoLio.Utility;
-using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,19 +1,16 @@
-using SyvoLio.Interfaces;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
-using SyvoLio.Utility;
 using SyvoLio.Views;
 using Prism.AppModel;
 using Prism.Commands;
-using Prism.Common;
+using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using static SyvoLio.Utility.ExtensionUtility;
 
 namespace SyvoLio.ViewModels
@@ -298,7 +295,8 @@ namespace SyvoLio.ViewModels
         {
             NavigationParameters parameter = new NavigationParameters()
                                             {
-                                                {"hsa", obj }
+                                                {"hsa", obj },
+                                                {"answer", questionmarkTextList.TryGetValue(obj, out var answer) ? answer : null }
                                             };
             await NavigationService.NavigateAsync("RGPopupPage", parameter);
         }

@@ -57,6 +57,9 @@ namespace SyvoLio.ViewModels
         #region Delegate Command
         private DelegateCommand backCommand;
         public DelegateCommand BackCommand => backCommand ??= new DelegateCommand(ExecuteCommonBackCommandForHamburgerMenus);
+        private DelegateCommand submitCommand;
+        public DelegateCommand SubmitCommand => submitCommand ??= new DelegateCommand(async () => await SubmitMethod(),
+            () => SelectedAccount != null && !string.IsNullOrEmpty(SelectedType) && !string.IsNullOrEmpty(MsgBody));
         #endregion
         public ContactUsPageViewModel(
             INavigationService navigationService,

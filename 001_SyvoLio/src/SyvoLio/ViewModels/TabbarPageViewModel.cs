@@ -10,6 +10,7 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Prism.AppModel;
 using Prism.Commands;
+using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using Prism.Services.Dialogs;
@@ -121,6 +122,11 @@ namespace SyvoLio.ViewModels
             get { return isActionRequiredVisible; }
             set { SetProperty(ref isActionRequiredVisible, value); }
         }
+
+        /// <summary>
+        /// Employer names of the person, as the menu's company picker lists them.
+        /// </summary>
+        public ObservableCollection<string> Employers { get; } = new ObservableCollection<string>();
 
         /// <summary>
         /// True if HSA statements are shown for the user
@@ -294,23 +300,23 @@ namespace SyvoLio.ViewModels
             set { SetProperty(ref selectedPayment, value); }
         }
 
-        private ObservableCollection<PlanType> accountItemSource;
+        private ObservableCollection<Models.PlanType> accountItemSource;
         /// <summary>
         /// Gets or sets the account item source.
         /// </summary>
         /// <value>The account item source.</value>
-        public ObservableCollection<PlanType> AccountItemSource
+        public ObservableCollection<Models.PlanType> AccountItemSource
         {
             get { return accountItemSource; }
             set { SetProperty(ref accountItemSource, value); }
         }
 
-        private PlanType selectedAccount;
+        private Models.PlanType selectedAccount;
         /// <summary>
         /// Gets or sets the selected account.
         /// </summary>
         /// <value>The selected account.</value>
-        public PlanType SelectedAccount
+        public Models.PlanType SelectedAccount
         {
             get { return selectedAccount; }
             set { SetProperty(ref selectedAccount, value); }
@@ -686,7 +692,7 @@ namespace SyvoLio.ViewModels
                         if (hasBenefitsCard)
                         {
                             var navigationParam = new NavigationParameters { { "SUBMIT_CLAIM_DETAILS", AppResources.Submit_a_claim } };
-                            await NavigationService.NavigateAsync(nameof(Views.RGPopupPage), navigationParam);
+                            await NavigationService.NavigateAsync(nameof(Views.Popup.RGPopupPage), navigationParam);
                             ProvideIsVisible = false;
                         }
                     }
@@ -697,13 +703,13 @@ namespace SyvoLio.ViewModels
                     if (!canSubmitClaims)
                     {
                         tabbedPage.CurrentPage.IsVisible = false;
-                        await NavigationService.NavigateAsync(nameof(Views.RGPopupPage));
+                        await NavigationService.NavigateAsync(nameof(Views.Popup.RGPopupPage));
                     }
                     else if (string.IsNullOrEmpty(ExtensionUtility.planNametoSubmit) && hasBenefitsCard)
                     {
                         tabbedPage.CurrentPage.IsVisible = true;
                         var navigationParam = new NavigationParameters { { "SUBMIT_CLAIM_DETAILS", AppResources.Submit_a_claim } };
-                        await NavigationService.NavigateAsync(nameof(Views.RGPopupPage), navigationParam);
+                        await NavigationService.NavigateAsync(nameof(Views.Popup.RGPopupPage), navigationParam);
                         ProvideIsVisible = false;
                     }
                 }
@@ -1095,6 +1101,8 @@ namespace SyvoLio.ViewModels
                                         {
                                             var employers = responseofHomeDetails.Result.employers?.Select(x => x.employerName).ToList();
                                             viewmodel.ChangeCompanyList = new ObservableCollection<string>(employers);
+                                            Employers.Clear();
+                                            employers?.ForEach(Employers.Add);
                                             viewmodel.SwitchEmployerIsVisible = viewmodel.ChangeCompanyList.Count > 1;
                                             if (ExtensionUtility.selectedEmployer == null)
                                                 ExtensionUtility.selectedEmployer = responseofHomeDetails.Result.employers?.FirstOrDefault();
@@ -1252,12 +1260,12 @@ namespace SyvoLio.ViewModels
         /// Method to fill Submit claim data.
         /// </summary>
         /// <param name="plans"> Pland list</param>
-        private void FillSubmitClaimData(List<PlanType> plans)
+        private void FillSubmitClaimData(List<Models.PlanType> plans)
         {
             IsPaymentVisible = false;
             if (plans != null && plans.Count > 0)
             {
-                AccountItemSource = new ObservableCollection<PlanType>(plans);
+                AccountItemSource = new ObservableCollection<Models.PlanType>(plans);
                 if (!string.IsNullOrEmpty(ExtensionUtility.planNametoSubmit))
                 {
                     SelectedAccount = AccountItemSource?.FirstOrDefault(x => x.name == ExtensionUtility.planNametoSubmit);
@@ -1493,6 +1501,17 @@ namespace SyvoLio.ViewModels
                 await GetHomeDetails(selectedEmployer.employeeId, true);
                 await GetMessageList(selectedEmployer.employeeId);
             }
+        }
+
+        /// <summary>
+        /// Goes on to the claim review when the claim has its receipts; else asks for them.
+        /// </summary>
+        public async Task CheckAttachments()
+        {
+            if (AttachmentList?.Count > 0)
+                await NavigateToNext();
+            else
+                await ShowAlert(AppResources.Attachment_Chk_Msg);
         }
 
         /// <summary>

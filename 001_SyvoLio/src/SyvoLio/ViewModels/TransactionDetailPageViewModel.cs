@@ -1,13 +1,11 @@
-using SyvoLio.DataService;
-using SyvoLio.Interfaces;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
 using SyvoLio.Views;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using Newtonsoft.Json;
 using Prism.Commands;
+using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using System;
@@ -41,6 +39,7 @@ namespace SyvoLio.ViewModels
         string depositDate;
         string transactionId;
         string productType;
+        Color statusColor;
         ObservableCollection<PaymentDetail> paymentListItemsSource;
         string paymentDate;
         string paymentType;

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Prism.AppModel;

@@ -1,9 +1,4 @@
 using SyvoLio.Controls;
-using SyvoLio.Services;
-using SyvoLio.ViewModels;
-using SyvoLio.Views.Popups;
-using Rg.Plugins.Popup.Extensions;
-using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace SyvoLio.Views
@@ -11,12 +6,6 @@ namespace SyvoLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FileClaimPage : ContentView
     {
-        public FileClaimPage()
-        {
-            InitializeComponent();
-            attachmentCollectionView.ItemTemplate = new DataTemplate(CreateAttachmentItem);
-        }
-
         private object CreateAttachmentItem()
         {
             var item = new DocumentItem();

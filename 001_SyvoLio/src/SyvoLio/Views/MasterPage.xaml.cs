@@ -1,19 +1,9 @@
-using Plugin.Media;
-using Prism.Common;
 using Prism.Mvvm;
 using Xamarin.Forms;
-using Xamarin.Essentials;
 using SyvoLio.Interfaces;
-using SyvoLio.ViewModels;
 using SyvoLio.Resources;
-using SyvoLio.Views.Popup;
-using SyvoLio.Interface;
-using SyvoLio.IServices;
-using SyvoLio.Services.User;
-using SyvoLio.Views.Profile;
 using SyvoLio.Utility.CustomControl;
 using Xamarin.Forms.Xaml;
-using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Application = Xamarin.Forms.Application;
 
 namespace SyvoLio.Views
@@ -283,9 +273,25 @@ namespace SyvoLio.Views
                 IconImageSource = "Menu.png",
                 Content = masterLayout
             };
+        }
 
-            page = new TabbarPage();
-            Detail = new NavigationPage(page);
+        private ListView navigationDrawerList;
+        private CustomPicker companyPicker;
+        private Label termsofuse;
+        private Label privacyStatement;
+        private TabbarPage page;
+
+        /// <summary>
+        /// Menu item template: the cells come from the page's CreateMenuItemCell.
+        /// </summary>
+        private class MenuItemTemplate
+        {
+            public MasterPage root;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateMenuItemCell();
+            }
         }
     }
 }

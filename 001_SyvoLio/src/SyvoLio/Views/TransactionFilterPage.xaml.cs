@@ -2,6 +2,7 @@ using SyvoLio.Utility;
 using SyvoLio.ViewModels;
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace SyvoLio.Views {

@@ -6,12 +6,13 @@ using Android.Graphics.Drawables;
 using SyvoLio.Utility.CustomControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using App = Android.App;
 using View = Android.Views.View;
 
 [assembly: ExportRenderer(typeof(CustomDatePicker), typeof(SyvoLio.Droid.CustomRenderers.CustomDatePickerRenderer))]
 namespace SyvoLio.Droid.CustomRenderers
 {
+    using App = Android.App;
+
     public class CustomDatePickerRenderer : DatePickerRenderer
     {
         protected DatePicker _element;

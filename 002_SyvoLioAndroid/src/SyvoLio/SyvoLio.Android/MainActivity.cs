@@ -16,6 +16,8 @@ using SyvoLio.Views;
 using FFImageLoading.Forms.Platform;
 using Firebase;
 using Android.Content;
+using SyvoLio.Interfaces;
+using SyvoLio.Droid.PlatformServices;
 
 namespace SyvoLio.Droid
 {
@@ -203,6 +205,12 @@ namespace SyvoLio.Droid
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterInstance(UserDialogs.Instance);
+            containerRegistry.Register<IAppSettingsHelper, AppSettingsInterface>();
+            containerRegistry.Register<IClearCookies, IClearCookiesImplementation>();
+            containerRegistry.Register<IResizer, ImageResizer>();
+            DependencyService.Register<IAppSettingsHelper, AppSettingsInterface>();
+            DependencyService.Register<IClearCookies, IClearCookiesImplementation>();
+            DependencyService.Register<IResizer, ImageResizer>();
         }
     }
 }

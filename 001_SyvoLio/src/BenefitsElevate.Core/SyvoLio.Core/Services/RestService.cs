@@ -74,7 +74,7 @@ namespace SyvoLio.Services
 
                 AddHeaders(authToken);
 
-                var url = $"https://mobile-api.example/api/Screens/HomeScreen/{(string.IsNullOrEmpty(empID) ? empId : empID)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/HomeScreen/{(string.IsNullOrEmpty(empID) ? empId : empID)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -134,7 +134,7 @@ namespace SyvoLio.Services
 
                 AddHeaders(authToken);
 
-                var url = $"https://mobile-api.example/api/Screens/TransactionsScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/TransactionsScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -185,7 +185,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var empId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Screens/MessagesScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/MessagesScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -240,7 +240,7 @@ namespace SyvoLio.Services
 
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
 
-                var url = $"https://mobile-api.example/api/Screens/MyProfileScreen/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/MyProfileScreen/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -291,7 +291,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var empId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Screens/MessagesScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}" + "/messages/" + messageId;
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/MessagesScreen/{(string.IsNullOrEmpty(employeeId) ? empId : employeeId)}" + "/messages/" + messageId;
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -342,7 +342,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Screens/SubmitClaimScreen/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Screens/SubmitClaimScreen/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -389,7 +389,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Claims/CheckCoverage/{(string.IsNullOrEmpty(checkCoverage.employeeId) ? employeeId : checkCoverage.employeeId)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Claims/CheckCoverage/{(string.IsNullOrEmpty(checkCoverage.employeeId) ? employeeId : checkCoverage.employeeId)}";
                 url += $"?coverageId={checkCoverage.coverageId}&startDate={checkCoverage.startDate.ToString("MM/dd/yyyy")}&endDate={checkCoverage.endDate.ToString("MM/dd/yyyy")}";
 
 
@@ -437,7 +437,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Claims/SubmitClaim/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Claims/SubmitClaim/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
                 var request = JsonConvert.SerializeObject(submitClaim);
                 var strContent = new StringContent(request, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);
@@ -489,7 +489,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Claims/UploadDocument/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Claims/UploadDocument/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
 
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Clear();
@@ -551,7 +551,7 @@ namespace SyvoLio.Services
                     authToken = await GetAuthToken();
                 }
                 AddHeaders(authToken);
-                var url = "https://mobile-api.example/api/PushNotification/CreateOrUpdateRegistration";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/PushNotification/CreateOrUpdateRegistration";
                 var request = JsonConvert.SerializeObject(deviceRegistration);
                 var strContent = new StringContent(request, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);
@@ -600,7 +600,7 @@ namespace SyvoLio.Services
                     authToken = await GetAuthToken();
                 }
                 AddHeaders(authToken);
-                var url = "https://mobile-api.example/api/PushNotification/RegistrationIdByDeviceToken/" + deviceId;                
+                var url = $"{Constants.API_BASE_ADDRESS}/api/PushNotification/RegistrationIdByDeviceToken/" + deviceId;                
                 var strContent = new StringContent("", Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);
                 if (response.IsSuccessStatusCode)
@@ -650,7 +650,7 @@ namespace SyvoLio.Services
                 }
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
-                var url = $"https://mobile-api.example/api/Messaging/GetContactUsTopics/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Messaging/GetContactUsTopics/{(string.IsNullOrEmpty(empid) ? employeeId : empid)}";
 
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
@@ -696,7 +696,7 @@ namespace SyvoLio.Services
                     authToken = await GetAuthToken();
                 }
                 AddHeaders(authToken);
-                var url = "https://mobile-api.example/api/Messaging/SubmitContactUsMessage/" + empid;
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Messaging/SubmitContactUsMessage/" + empid;
                 var request = JsonConvert.SerializeObject(submitContactUs);
                 var strContent = new StringContent(request, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);
@@ -744,7 +744,7 @@ namespace SyvoLio.Services
                     return operationResult;
                 }
                 AddHeaders(authToken);
-                var url = "https://mobile-api.example/api/BenefitsCard/SubmitDocumentation/" + empid;
+                var url = $"{Constants.API_BASE_ADDRESS}/api/BenefitsCard/SubmitDocumentation/" + empid;
                 var request = JsonConvert.SerializeObject(submitDocumentation);
                 var strContent = new StringContent(request, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);
@@ -792,7 +792,7 @@ namespace SyvoLio.Services
                     authToken = await GetAuthToken();
                 }
                 AddHeaders(authToken);
-                var url = "https://mobile-api.example/api/Messaging/SubmitFeedbackMessage/" + empid;
+                var url = $"{Constants.API_BASE_ADDRESS}/api/Messaging/SubmitFeedbackMessage/" + empid;
                 var request = JsonConvert.SerializeObject(submitContactUs);
                 var strContent = new StringContent(request, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(url, strContent);

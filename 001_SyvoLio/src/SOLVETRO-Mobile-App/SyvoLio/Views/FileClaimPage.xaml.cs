@@ -1,14 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using SyvoLio.ViewModels;
 using Xamarin.Forms.Xaml;
 using SyvoLio.Services;
-using Plugin.Toast.Abstractions;
-using Plugin.FilePicker;
-using Plugin.FilePicker.Abstractions;
-using Xamarin.Essentials;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Controls;
@@ -23,6 +18,8 @@ namespace SyvoLio.Views
         public FileClaimPage()
         {
             InitializeComponent();
+            attachmentCollectionView.ItemTemplate = new DataTemplate(CreateAttachmentItem);
+            providerListView.ItemTemplate = CreateProviderItemTemplate();
             frm_Provider.WidthRequest = App.screenWidth;
             providerListView.WidthRequest = App.screenWidth;
             providerListView.IsVisible = false;

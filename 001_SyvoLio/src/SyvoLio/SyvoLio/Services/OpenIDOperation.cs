@@ -13,15 +13,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static SyvoLio.Utility.Utility;
-
-using SyvoLio.Extensions;
 
 using SyvoLio.Resources;
 using SyvoLio.ViewModels;
-using IdentityModel.OidcClient.Results;
-using Newtonsoft.Json;
-using Plugin.Badge.Abstractions;
 using Prism.Services;
 using SyvoLio.Interfaces;
 using SyvoLio.Utility;
@@ -41,7 +35,7 @@ namespace SyvoLio.Services
             var browser = DependencyService.Get<IBrowser>();
             var options = new OidcClientOptions
             {
-                Authority = "https://auth.example/idp",
+                Authority = Constants.AUTHORITY,
 
                 ClientId = "<client-id>",
                 Scope = "openid profile solvetro.netcore.api offline_access",
@@ -52,7 +46,7 @@ namespace SyvoLio.Services
             };
             _client = new OidcClient(options);
           
-            _apiClient.Value.BaseAddress = new Uri("https://auth.example/api/Screens/HomeScreen/");
+            _apiClient.Value.BaseAddress = new Uri($"{Constants.API_BASE_ADDRESS}/api/Screens/HomeScreen/");
         }
 
 

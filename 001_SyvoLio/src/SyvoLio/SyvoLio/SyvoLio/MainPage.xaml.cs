@@ -1,6 +1,4 @@
-using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SyvoLio
 {

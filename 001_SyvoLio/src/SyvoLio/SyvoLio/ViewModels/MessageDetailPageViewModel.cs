@@ -1,12 +1,11 @@
-using SyvoLio.Interfaces;
 using Prism.Commands;
+using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Prism.AppModel;
-using SyvoLio.Helpers;
 using Acr.UserDialogs;
 using SyvoLio.Services;
 using SyvoLio.Utility;

@@ -15,15 +15,12 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
 using Prism.AppModel;
-using Prism.Common;
 using Prism.Logging;
 using Prism.Mvvm;
 using Prism.Navigation;
-using Prism.PrismApplicationBase;
 using Prism.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static SyvoLio.Utility.Constants;
 
 namespace SyvoLio.ViewModels
 {

@@ -14,7 +14,7 @@ namespace SyvoLio.Views
         {
             InitializeComponent();
 
-            msgeditor.TextChanged += OnTextChanged;
+            msgeditor.TextChanged += MsgEditorTextChanged;
 
         }
 

@@ -1,4 +1,3 @@
-using System;
 using SyvoLio.Models;
 using SyvoLio.ViewModels;
 using Xamarin.Forms;

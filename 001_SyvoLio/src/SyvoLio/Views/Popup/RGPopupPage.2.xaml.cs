@@ -1,10 +1,5 @@
-using System;
-using SyvoLio.ViewModels.Base;
-using SyvoLio.Views.Base;
-using ResXLocalizer;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace SyvoLio.Views.Popup
 {

@@ -1,7 +1,6 @@
 using SyvoLio.Utility;
 using Rg.Plugins.Popup.Pages;
-using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
 
 namespace SyvoLio.Views.Popup
 {
@@ -10,6 +9,7 @@ namespace SyvoLio.Views.Popup
         public RGPopupPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(detailStack, CreateDetailTemplate());
         }
         protected override void OnAppearing()
         {

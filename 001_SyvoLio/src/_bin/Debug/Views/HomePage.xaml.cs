@@ -1,8 +1,6 @@
 using SyvoLio.Models;
 using SyvoLio.ViewModels;
-using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
 {

@@ -1410,5 +1410,47 @@ namespace SyvoLio.Resources {
                 return ResourceManager.GetString("Logging_out_previous_session", resourceCulture);
             }
         }
+        
+        internal static string Please_enter_valid_amount {
+            get {
+                return ResourceManager.GetString("Please_enter_valid_amount", resourceCulture);
+            }
+        }
+        
+        internal static string Amount_validation {
+            get {
+                return ResourceManager.GetString("Amount_validation", resourceCulture);
+            }
+        }
+        
+        internal static string Invalid_expense_date {
+            get {
+                return ResourceManager.GetString("Invalid_expense_date", resourceCulture);
+            }
+        }
+        
+        internal static string Invalid_date_message {
+            get {
+                return ResourceManager.GetString("Invalid_date_message", resourceCulture);
+            }
+        }
+        
+        internal static string Provider_validation {
+            get {
+                return ResourceManager.GetString("Provider_validation", resourceCulture);
+            }
+        }
+        
+        internal static string Payment_validation {
+            get {
+                return ResourceManager.GetString("Payment_validation", resourceCulture);
+            }
+        }
+        
+        internal static string Expense_validation {
+            get {
+                return ResourceManager.GetString("Expense_validation", resourceCulture);
+            }
+        }
     }
 }

@@ -1,7 +1,3 @@
-using SyvoLio.Resources;
-using SyvoLio.ViewModels;
-using SyvoLio.Views.CustomControls.Signature_Pad;
-using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;

@@ -10,6 +10,7 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Forms;
+using DependencyService = Xamarin.Forms.DependencyService;
 
 namespace SyvoLio.ViewModels
 {

@@ -10,7 +10,6 @@ using SyvoLio.Resources;
 using SyvoLio.Services;
 using SyvoLio.Views;
 using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Prism.Commands;
 using Prism.Navigation;

@@ -278,6 +278,35 @@ namespace SyvoLio.Views
 			Content = mainstack;
 		}
 
+		private StackLayout mainstack;
+		private Grid mainGrid;
+		private Label labelPageTitle;
+		private Label labelHeaderTitle;
+		private StackLayout stackLayoutClaimView;
+		private Label labelProvider;
+		private Label labelProviderVal;
+		private Label labelPayment;
+		private StackLayout stackLayoutSubmitDocumentView;
+		private Grid providerGrid;
+		private Grid repayGrid;
+		private CollectionView attachmentCollectionView;
+		private Label labelAttachmentValidation;
+		private StackLayout stackLayoutTerms;
+
+		/// <summary>
+		/// Attachment item template: the items come from the page's CreateAttachmentItemTemplate.
+		/// </summary>
+		private class AttachmentItemTemplate
+		{
+			public ClaimReviewPage root;
+			public object[] parentValues;
+
+			public object LoadDataTemplate()
+			{
+				return root.CreateAttachmentItemTemplate().CreateContent();
+			}
+		}
+
 		private static T StaticResource<T>(string key)
 		{
 			return (T)Application.Current.Resources[key];

@@ -1,0 +1,9 @@
+namespace SyvoLio.Interfaces
+{
+    public interface IAppSettingsHelper
+    {
+        bool GettNotificationStatus();
+
+        void OpenAppSettings();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SyvoLio.Interfaces
+{
+    public interface IClearCookies
+    {
+        void Clear();
+    }
+}
