@@ -229,7 +229,7 @@ namespace SyvoLio.Server
                 e["transactions"].AsArray().Add(new JsonObject
                 {
                     ["transactionType"] = "Claim", ["status"] = "Pending", ["planName"] = (string)plan["planName"], ["filterValue"] = (string)plan["planType"],
-                    ["processedDate"] = Text(DateTime.Now), ["amount"] = (double)line["amount"], ["amountRequested"] = (double)line["amount"],
+                    ["processedDate"] = Text(DateTime.Today), ["amount"] = (double)line["amount"], ["amountRequested"] = (double)line["amount"],
                     ["claimFormId"] = "CF-" + id, ["claimLineId"] = "CL-" + id, ["provider"] = (string)line["provider"], ["claimFor"] = (string)claimFor?["name"],
                     ["startDate"] = Text(Date(line["incurStartDate"])), ["endDate"] = Text(Date(line["incurEndDate"]))
                 });

@@ -16,6 +16,15 @@ namespace AndroidLauncher
 {
     public static class Launcher
     {
+        static string dataDir;
+
+        /// <summary>The app's private data folder, as Android gives each app: cache/ is its temp folder, files/ its
+        /// documents folder (Path.GetTempPath() and the documents folder in .NET). Taken in the temp folder of the first call.</summary>
+        public static string DataDir => dataDir ??= Path.Combine(Path.GetTempPath(), "android-data", Package);
+
+        /// <summary>The package the app runs as: the manifest's.</summary>
+        public static string Package => XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root.Attribute("package")?.Value;
+
         /// <summary>Starts the app afresh (any running activities are finished first) and returns the activity in front
         /// once the app shows a page, or whatever is in front when the timeout passes.</summary>
         public static Activity Launch(TimeSpan timeout)
@@ -24,9 +33,11 @@ namespace AndroidLauncher
             lock (Activity.BackStack) running = Activity.BackStack.ToList();
             running.ForEach(a => a.Finish());
 
-            // The package the app runs as is the manifest's.
-            var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
-            Xamarin.Essentials.AppInfo.PackageName = manifest.Root.Attribute("package")?.Value;
+            Xamarin.Essentials.AppInfo.PackageName = Package;
+            Directory.CreateDirectory(Path.Combine(DataDir, "cache"));
+            Directory.CreateDirectory(Path.Combine(DataDir, "files"));
+            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(DataDir, "cache") + "/");
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(DataDir, "files"));
 
             // Xamarin's build writes the activity marked MainLauncher into the manifest with the MAIN/LAUNCHER filter.
             var app = typeof(SyvoLio.Droid.MainActivity).Assembly;
@@ -72,7 +83,8 @@ namespace AndroidLauncher
                 for (string line; (line = Console.ReadLine()) != null;)
                 {
                     if (line.Trim() == "back") Activity.Resumed?.OnBackPressed();
-                    Console.WriteLine($"Shown page: {ShownPage()?.GetType().FullName ?? "none"}");
+                    Thread.Sleep(200);
+                    Console.WriteLine(Activity.Resumed == null ? "App closed" : $"Shown page: {ShownPage()?.GetType().FullName}");
                 }
             return ShownPage() == null ? 1 : 0;
         }

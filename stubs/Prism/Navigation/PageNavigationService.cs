@@ -9,6 +9,8 @@ using System.Threading.Tasks;
 using Prism.AppModel;
 using Prism.Ioc;
 using Prism.Mvvm;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Prism.Navigation
@@ -56,7 +58,14 @@ namespace Prism.Navigation
                 var navigationPage = page as NavigationPage ?? page?.Parent as NavigationPage;
                 var modal = Application.Current.MainPage.Navigation;
                 Page popped, revealed;
-                if (navigationPage != null && navigationPage.CurrentPage != navigationPage.RootPage)
+                if (page is PopupPage popup)
+                {
+                    // A popup goes back to the page under it (as Prism.Plugin.Popups does).
+                    await PopupNavigation.Instance.RemovePageAsync(popup);
+                    popped = popup;
+                    revealed = Application.Current.MainPage;
+                }
+                else if (navigationPage != null && navigationPage.CurrentPage != navigationPage.RootPage)
                 {
                     popped = await navigationPage.PopAsync();
                     revealed = navigationPage.CurrentPage;
@@ -157,8 +166,10 @@ namespace Prism.Navigation
             var last = rest.Count == 0;
             var page = CreatePage(segment);
             await Navigate(page, rest, parameters);
-            await Arrive(from, segment, page, parameters, last, () => place(page));
-            if (replaced != null)
+            // A popup goes onto the popup stack, over whatever is shown (as Prism.Plugin.Popups does).
+            var popup = page as PopupPage;
+            await Arrive(from, segment, page, parameters, last, () => popup != null ? PopupNavigation.Instance.PushAsync(popup) : place(page));
+            if (replaced != null && popup == null)
                 Call<IDestructible>(Targets(replaced, true, all: true), d => d.Destroy());
         }
 

@@ -41,6 +41,7 @@ namespace SyvoLio.Resources
         public static string Error_Invalid_AccessToken = "Invalid access token.";
         public static string Error_Submit_Document = "Documentation could not be submitted. Please try again.";
         public static string Error_AttachImage_Submit_Document = "Please attach at least one uploaded document.";
+        public static string SubmitClaim_Required_Field_Validation = "This field is required.";
 
         #endregion
     }
