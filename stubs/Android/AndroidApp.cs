@@ -127,8 +127,17 @@ namespace Android.App
             previous?.Pause();
             lock (BackStack) BackStack.Add(activity);
             activity.state = State.Created;
-            activity.OnCreate(null);
-            if (!activity.IsFinishing) activity.Show();
+            try
+            {
+                activity.OnCreate(null);
+                if (!activity.IsFinishing) activity.Show();
+            }
+            catch (Exception e)
+            {
+                // What would crash the app's process on a device: told as Android tells it.
+                Console.Error.WriteLine($"E/AndroidRuntime: FATAL EXCEPTION in {intent.Component.FullName}: {e}");
+                throw;
+            }
             if (previous != null && !previous.IsFinishing && !activity.IsFinishing)
             {
                 previous.Stop();

@@ -17,11 +17,12 @@ namespace SyvoLio.Tests
         [Fact]
         public void StartRemovesOnlyStaleReceiptFilesFromTempAndDocuments()
         {
-            var temp = Path.Combine(Harness.Folder, "tmp");
+            Harness.Start();
+            // The app's own temp and documents folders, as Android gives them to it.
+            var temp = Path.GetTempPath();
             var nested = Directory.CreateDirectory(Path.Combine(temp, "receipts")).FullName;
             var documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
-            Directory.CreateDirectory(documents);
-            var receipts = new[] { Path.Combine(temp, "a.JPG"), Path.Combine(nested, "b.pdf"), Path.Combine(temp, "c.tiff"), Path.Combine(documents, "syvolio-d.png") };
+            var receipts = new[] { Path.Combine(temp, "a.JPG"), Path.Combine(nested, "b.pdf"), Path.Combine(temp, "c.tiff"), Path.Combine(documents, "d.png") };
             var others = new[] { Path.Combine(temp, "notes.txt"), Path.Combine(nested, "data.json") };
             foreach (var file in receipts.Concat(others))
                 File.WriteAllText(file, "x");

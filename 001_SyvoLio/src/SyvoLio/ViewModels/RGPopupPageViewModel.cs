@@ -60,7 +60,7 @@ namespace SyvoLio.ViewModels.Popup
                 Details = new List<PopupDetail> { new PopupDetail { Header = question, Value = parameters.GetValue<string>("answer") } };
             }
             else if (parameters.ContainsKey("SUBMIT_CLAIM_DETAILS"))
-                Show(AppResources.Submit_a_claim, AppResources.Submit_claim_green_msg);
+                Show(parameters.GetValue<string>("SUBMIT_CLAIM_DETAILS"), null);
             else
                 Show(AppResources.Submit_a_claim, AppResources.NoClaimsAvailable);
             base.OnNavigatedTo(parameters);

@@ -168,6 +168,10 @@ namespace SyvoLio.ViewModels
             {
                 await NavigationService.NavigateAsync(nameof(FeedbackPage));
             }
+            else if (obj.Title.Equals(AppResources.View_HSA, StringComparison.InvariantCultureIgnoreCase))
+            {
+                await NavigationService.NavigateAsync(nameof(ViewStatementPage));
+            }
         }
         async Task ExecuteLogoutCommand()
         {
@@ -238,7 +242,8 @@ namespace SyvoLio.ViewModels
                 new MasterPageList { Title = AppResources.Using_My_Account, Icon ="usingaccount.png"},
                 new MasterPageList { Title = AppResources.Contact_Us, Icon ="contactus.png"},
                 new MasterPageList { Title = AppResources.Provide_App_Feedback, Icon ="feedback.png"},
-                new MasterPageList { Title = AppResources.Settings, Icon ="settings.png"}
+                new MasterPageList { Title = AppResources.Settings, Icon ="settings.png"},
+                new MasterPageList { Title = AppResources.View_HSA, Icon ="viewstatement.png"}
             };
         }
 
