@@ -61,5 +61,17 @@ namespace SyvoLio.Tests
         }
 
         public static Page Shown => AndroidLauncher.Launcher.ShownPage();
+
+        // Starts the app and signs in on LoginPage as that user of the server's seed; returns once the menu page shows.
+        public static SyvoLio.Views.MasterPage LogIn(string user = "jordan", string password = "Jordan#2026")
+        {
+            Start();
+            Xamarin.Essentials.WebAuthenticator.UserName = user;
+            Xamarin.Essentials.WebAuthenticator.Password = password;
+            var login = (SyvoLio.Views.LoginPage)Shown;
+            ((System.Windows.Input.ICommand)login.BindingContext.GetType().GetProperty("LoginCommand").GetValue(login.BindingContext)).Execute(null);
+            Assert.True(WaitUntil(() => Application.Current.MainPage is SyvoLio.Views.MasterPage, 30), "the menu page did not show");
+            return (SyvoLio.Views.MasterPage)Application.Current.MainPage;
+        }
     }
 }

@@ -53,6 +53,7 @@ namespace SyvoLio.Services
         public OpenIDOperation(INavigationService navigationService, IUserDialogs userDialogs, IRestService restService, IPageDialogService pageDialogService) : base(navigationService, restService, pageDialogService, userDialogs)
         {
             _dialogsPointer = userDialogs;
+            _client = new OpenIDOperation()._client;
         }
 
         public async Task<bool> LoginAsync(
