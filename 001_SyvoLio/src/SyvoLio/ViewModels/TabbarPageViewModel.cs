@@ -1028,6 +1028,11 @@ namespace SyvoLio.ViewModels
                     if (responseofHomeDetails.Status && responseofHomeDetails.Result != null)
                     {
                         ExtensionUtility.usingMyAccount = responseofHomeDetails?.Result?.usingMyAccount ?? null;
+                        if (!isEmployeeChanged)
+                        {
+                            Employers.Clear();
+                            responseofHomeDetails.Result.employers?.ForEach(x => Employers.Add(x.employerName));
+                        }
                         FirstName = AppResources.Hello + ", " + responseofHomeDetails.Result.person?.firstName + "!";
                         ShowHSA = responseofHomeDetails.Result.showHsaStatements;
                         TranscationBadgeCount = responseofHomeDetails.Result.transactionsBadgeCount.ToString();
@@ -1101,8 +1106,6 @@ namespace SyvoLio.ViewModels
                                         {
                                             var employers = responseofHomeDetails.Result.employers?.Select(x => x.employerName).ToList();
                                             viewmodel.ChangeCompanyList = new ObservableCollection<string>(employers);
-                                            Employers.Clear();
-                                            employers?.ForEach(Employers.Add);
                                             viewmodel.SwitchEmployerIsVisible = viewmodel.ChangeCompanyList.Count > 1;
                                             if (ExtensionUtility.selectedEmployer == null)
                                                 ExtensionUtility.selectedEmployer = responseofHomeDetails.Result.employers?.FirstOrDefault();

@@ -20,6 +20,12 @@ namespace SyvoLio.Views
         /// </summary>
         public IList tabbar => (BindingContext as TabbarPageViewModel)?.Employers;
 
+        protected override void OnAppearing()
+        {
+            (BindingContext as TabbarPageViewModel)?.OnAppearing();
+            base.OnAppearing();
+        }
+
         private void TabbarPage_CurrentPageChanged(object sender, EventArgs e)
         {
             (BindingContext as TabbarPageViewModel)?.PageChangedCommand.Execute(this);
