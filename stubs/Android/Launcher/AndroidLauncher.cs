@@ -51,12 +51,19 @@ namespace AndroidLauncher
             return Activity.Resumed;
         }
 
-        /// <summary>The page in front: MainPage, and inside a master-detail, navigation or tabbed page the visible one.</summary>
+        /// <summary>The page in front: MainPage, and inside a master-detail, navigation or tabbed page the visible one;
+        /// a modal page covers them.</summary>
         public static Page ShownPage() => PageChain().LastOrDefault();
 
         public static IEnumerable<Page> PageChain()
         {
-            for (var page = XApplication.Current?.MainPage; page != null;)
+            var main = XApplication.Current?.MainPage;
+            return Chain(main).Concat(Chain(main?.Navigation.ModalStack.LastOrDefault()));
+        }
+
+        static IEnumerable<Page> Chain(Page root)
+        {
+            for (var page = root; page != null;)
             {
                 yield return page;
                 page = page is MasterDetailPage md ? md.Detail
