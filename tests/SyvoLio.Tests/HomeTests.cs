@@ -89,6 +89,49 @@ namespace SyvoLio.Tests
         }
 
         [Fact]
+        public void AccountDetailShortcutsOpenTheTransactionsOfThePlanAndTheClaimForm()
+        {
+            var (master, home, vm) = OpenHome();
+            var tabs = Tabs(master);
+
+            All<Button>(OpenPlan(home, "Dependent Care FSA 2026").Content).Single(b => b.Text == "Transactions").SendClicked();
+
+            Assert.True(Harness.WaitUntil(() => Harness.Shown is ContentPage c && c.Content is TranscationPage));
+            Assert.Same(tabs.Children[2], tabs.CurrentPage);
+            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource.Count > 0 && vm.TransactionItemsSource.All(t => t.filterValue == "DCFSA")));
+
+            tabs.CurrentPage = tabs.Children[0];
+            var page = OpenPlan(home, "Health Care FSA 2026");
+            Assert.Equal("Your rollover of $120.00 from 2025 is included in your balance.", Labels(page.FindByName<StackLayout>("messagesStack")).Single().Text);
+            All<Button>(page.Content).Single(b => b.Text == "Submit a Claim").SendClicked();
+
+            Assert.True(Harness.WaitUntil(() => Harness.Shown is ContentPage c && c.Content is StackLayout s && s.Children[0] is FileClaimPage));
+            Assert.Same(tabs.Children[1], tabs.CurrentPage);
+            Assert.True(Harness.WaitUntil(() => vm.SelectedAccount?.name == "Health Care FSA 2026"));
+        }
+
+        [Fact]
+        public void HomeDetailPageOpensByItsNameWithThePlanAndGoesToItsTransactions()
+        {
+            var (master, home, vm) = OpenHome();
+            var plan = vm.HomeItemsSource.Single(p => p.planType == "DCFSA");
+            var navigation = (Prism.Navigation.INavigationService)typeof(ViewModelBase).GetProperty("NavigationService", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(vm);
+
+            navigation.NavigateAsync("HomeDetailPage", new Prism.Navigation.NavigationParameters { { "details", plan } }).Wait();
+
+            var page = Assert.IsType<HomeDetailPage>(Harness.Shown);
+            var shown = Labels(page.Content).Where(l => l.IsVisible && ((View)l.Parent).IsVisible).Select(l => l.Text).ToList();
+            Assert.Equal(new[] { "Dependent Care FSA 2026", "01/01/2026-12/31/2026", "Available Balance", "$2,100.00",
+                "Deposits to Date", "$4,583.33", "Amount Paid", "$2,483.33", "Pending Payment", "$150.00", "Last day to submit claims", "03/31/2027",
+                "Claims are paid up to the amount deposited so far." }, shown);
+
+            All<Button>(page.Content).Single().SendClicked();
+
+            Assert.True(Harness.WaitUntil(() => Harness.Shown is ContentPage c && c.Content is TranscationPage));
+            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource.Count > 0 && vm.TransactionItemsSource.All(t => t.filterValue == "DCFSA")));
+        }
+
+        [Fact]
         public void HsaAccountDetailMasksTheAccountNumberAndAnswersQuestionMarks()
         {
             var (_, home, _) = OpenHome();
