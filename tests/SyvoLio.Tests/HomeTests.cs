@@ -18,7 +18,7 @@ namespace SyvoLio.Tests
             var master = Harness.LogIn(user, password);
             var home = (HomePage)((ContentPage)Harness.Shown).Content;
             var vm = (TabbarPageViewModel)home.BindingContext;
-            Assert.True(Harness.WaitUntil(() => vm.HomeItemsSource?.Count > 0 && vm.MainTransactionItemsSource != null && !Acr.UserDialogs.UserDialogs.IsLoading), "no plans");
+            Assert.True(Harness.WaitUntil(() => (vm.HomeItemsSource?.Count > 0 && vm.MainTransactionItemsSource != null || vm.EmptyMsgIsVisible) && !Acr.UserDialogs.UserDialogs.IsLoading), "not loaded");
             return (master, home, vm);
         }
 
@@ -69,6 +69,52 @@ namespace SyvoLio.Tests
             // badges: Action Required transactions and unread messages
             Assert.Equal("2", vm.TranscationBadgeCount);
             Assert.Equal("2", vm.MessageBadgeCount);
+        }
+
+        [Fact]
+        public void EmployeeWithoutPlansSeesTheEmptyMessage()
+        {
+            var (master, home, vm) = OpenHome("riley", "Riley#2026");
+
+            Assert.Equal("Hello, Riley!", Tabs(master).Title);
+            Assert.Empty(PlanCells(home));
+            Assert.Equal(new[] { "You have no active accounts." }, ((Grid)home.Content).Children.OfType<Label>().Where(l => l.IsVisible).Select(l => l.Text));
+        }
+
+        [Fact]
+        public void ChoosingAnotherEmployerInTheMenuReloadsHomeTransactionsAndMessagesForIt()
+        {
+            var (master, home, vm) = OpenHome();
+            master.IsPresented = true;
+            var picker = All<Picker>(((ContentPage)master.Master).Content).Single();
+            Assert.Equal(new[] { "Acme Manufacturing", "Brightside Health" }, picker.Items);
+
+            picker.SelectedIndex = 1;
+
+            Assert.True(Harness.WaitUntil(() => vm.MessageItemsSource?.Count == 2 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            Assert.False(master.IsPresented);
+            Assert.Equal("E20002", SecureStorage.GetAsync("EmployeeId").Result);
+            Assert.Equal(new[] { "Limited Purpose FSA 2026", "Health Reimbursement Arrangement 2026", "Parking Account" }, PlanCells(home).Select(g => ((Label)g.Children[0]).Text));
+            Assert.Equal(new[] { "HRA", "HRA", "LHCFSA", "LHCFSA" }, vm.TransactionItemsSource.Select(t => t.filterValue).OrderBy(x => x));
+            Assert.All(vm.MessageItemsSource, m => Assert.StartsWith("M-2", m.messageId));
+            var page = OpenPlan(home, "Health Reimbursement Arrangement 2026");
+            Assert.Equal("Benefit Available=$2,000.00|Rollover Amount=$0.00|Deposits to Date=$2,000.00|Amount Paid=$500.00|Pending Payment=$0.00|Available Balance=$1,500.00", Rows(page));
+            ((System.Windows.Input.ICommand)((AccountDetailPageViewModel)page.BindingContext).BackCommand).Execute(null);
+
+            // switching back while offline: the no-network message shows
+            try
+            {
+                Connectivity.NetworkAccess = NetworkAccess.None;
+                master.IsPresented = true;
+                picker.SelectedIndex = 0;
+                Assert.True(Harness.WaitUntil(() => vm.NoNetworkMsgIsVisible));
+                Assert.Contains(((Grid)home.Content).Children.OfType<Label>(), l => l.IsVisible && l.Text.StartsWith("No network connection."));
+            }
+            finally
+            {
+                Connectivity.NetworkAccess = NetworkAccess.Internet;
+                ExtensionUtility.selectedEmployer = null;
+            }
         }
 
         [Theory]
