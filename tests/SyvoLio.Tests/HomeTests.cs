@@ -1,3 +1,4 @@
+using Plugin.Badge.Abstractions;
 using Rg.Plugins.Popup.Services;
 using SyvoLio.Utility;
 using SyvoLio.ViewModels;
@@ -29,8 +30,6 @@ namespace SyvoLio.Tests
             (e is T t ? new List<T> { t } : new List<T>()).Concat(e is Layout<View> layout ? layout.Children.SelectMany(All<T>)
                 : e is ContentView v && v.Content != null ? All<T>(v.Content) : e is ScrollView s && s.Content != null ? All<T>(s.Content) : new List<T>()).ToList();
 
-        static List<Label> Labels(Element e) => All<Label>(e);
-
         static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
 
         static AccountDetailPage OpenPlan(HomePage home, string planName)
@@ -42,7 +41,7 @@ namespace SyvoLio.Tests
 
         // The rows of the account details as the page shows them: "name=value", blank rows as "=".
         static string Rows(AccountDetailPage page) => string.Join("|", page.FindByName<StackLayout>("accountDetailsStack").Children
-            .Select(row => Labels(row)).Select(l => l[0].Text.Trim() + "=" + l[1].Text.Trim()));
+            .Select(row => All<Label>(row)).Select(l => l[0].Text.Trim() + "=" + l[1].Text.Trim()));
 
         static TabbedPage Tabs(MasterPage master) => (TabbedPage)((NavigationPage)master.Detail).RootPage;
 
@@ -52,7 +51,7 @@ namespace SyvoLio.Tests
             var (master, home, vm) = OpenHome();
 
             Assert.Equal("Hello, Jordan!", Tabs(master).Title);
-            var cells = PlanCells(home).Select(g => Labels(g).Where(l => l.IsVisible && ((View)l.Parent).IsVisible).ToList()).ToList();
+            var cells = PlanCells(home).Select(g => All<Label>(g).Where(l => l.IsVisible && ((View)l.Parent).IsVisible).ToList()).ToList();
             Assert.Equal(new[] { "Health Care FSA 2026", "Dependent Care FSA 2026", "Health Savings Account", "Transit Account" }, cells.Select(c => c[0].Text));
             Assert.Equal(new[] { "$1,234.56", "$2,100.00", "$8,421.17", "$86.50" }, cells.Select(c => c.Single(l => l.Text.StartsWith("$")).Text));
             // start-end dates, only a start date when there is no end; the last day for claims only when the plan has one
@@ -67,14 +66,14 @@ namespace SyvoLio.Tests
             Assert.Equal(("Action Required", Color.FromHex("#FF9D00")), (status[2].Text, status[2].TextColor));
             Assert.False(vm.EmptyMsgIsVisible || vm.NoNetworkMsgIsVisible);
             // badges: Action Required transactions and unread messages
-            Assert.Equal("2", vm.TranscationBadgeCount);
-            Assert.Equal("2", vm.MessageBadgeCount);
+            var tabs = Tabs(master).Children;
+            Assert.Equal(("2", "2"), (TabBadge.GetBadgeText(tabs[2]), TabBadge.GetBadgeText(tabs[3])));
         }
 
         [Fact]
         public void EmployeeWithoutPlansSeesTheEmptyMessage()
         {
-            var (master, home, vm) = OpenHome("riley", "Riley#2026");
+            var (master, home, _) = OpenHome("riley", "Riley#2026");
 
             Assert.Equal("Hello, Riley!", Tabs(master).Title);
             Assert.Empty(PlanCells(home));
@@ -148,7 +147,7 @@ namespace SyvoLio.Tests
 
             tabs.CurrentPage = tabs.Children[0];
             var page = OpenPlan(home, "Health Care FSA 2026");
-            Assert.Equal("Your rollover of $120.00 from 2025 is included in your balance.", Labels(page.FindByName<StackLayout>("messagesStack")).Single().Text);
+            Assert.Equal("Your rollover of $120.00 from 2025 is included in your balance.", All<Label>(page.FindByName<StackLayout>("messagesStack")).Single().Text);
             All<Button>(page.Content).Single(b => b.Text == "Submit a Claim").SendClicked();
 
             Assert.True(Harness.WaitUntil(() => Harness.Shown is ContentPage c && c.Content is StackLayout s && s.Children[0] is FileClaimPage));
@@ -159,14 +158,14 @@ namespace SyvoLio.Tests
         [Fact]
         public void HomeDetailPageOpensByItsNameWithThePlanAndGoesToItsTransactions()
         {
-            var (master, home, vm) = OpenHome();
+            var (_, _, vm) = OpenHome();
             var plan = vm.HomeItemsSource.Single(p => p.planType == "DCFSA");
             var navigation = (Prism.Navigation.INavigationService)typeof(ViewModelBase).GetProperty("NavigationService", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(vm);
 
             navigation.NavigateAsync("HomeDetailPage", new Prism.Navigation.NavigationParameters { { "details", plan } }).Wait();
 
             var page = Assert.IsType<HomeDetailPage>(Harness.Shown);
-            var shown = Labels(page.Content).Where(l => l.IsVisible && ((View)l.Parent).IsVisible).Select(l => l.Text).ToList();
+            var shown = All<Label>(page.Content).Where(l => l.IsVisible && ((View)l.Parent).IsVisible).Select(l => l.Text).ToList();
             Assert.Equal(new[] { "Dependent Care FSA 2026", "01/01/2026-12/31/2026", "Available Balance", "$2,100.00",
                 "Deposits to Date", "$4,583.33", "Amount Paid", "$2,483.33", "Pending Payment", "$150.00", "Last day to submit claims", "03/31/2027",
                 "Claims are paid up to the amount deposited so far." }, shown);
@@ -186,7 +185,7 @@ namespace SyvoLio.Tests
 
             Assert.Equal("Your Deposits=$3,100.00|Employer Deposits=$750.00|Total Deposits=$3,850.00|=|Tax Reportable Deposits=$3,850.00|Rollover Deposits=$4,500.00|Interest Earned=$71.17|Spent Amount=$429.83", Rows(page));
             // the account number shows masked; a tap unmasks it, another masks it again
-            var number = Labels(page.Content).Single(l => l.Text == "XXXXXXXXX6789");
+            var number = All<Label>(page.Content).Single(l => l.Text == "XXXXXXXXX6789");
             Tap(number);
             Assert.Equal("4400123456789", number.Text);
             Tap(number);
@@ -197,7 +196,7 @@ namespace SyvoLio.Tests
             Tap(marks[0]);
             Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
             var popup = PopupNavigation.Instance.PopupStack[0];
-            var answer = Labels(popup.Content).Single(l => l.FormattedText != null).FormattedText.Spans.Select(x => x.Text);
+            var answer = All<Label>(popup.Content).Single(l => l.FormattedText != null).FormattedText.Spans.Select(x => x.Text);
             Assert.Equal(new[] { "Your Deposits", " : ", "The total of the contributions you made to your HSA this year." }, answer);
             All<Button>(popup.Content).Single().SendClicked();
             Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0));
