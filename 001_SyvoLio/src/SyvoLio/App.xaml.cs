@@ -64,10 +64,10 @@ namespace SyvoLio
             containerRegistry.RegisterInstance<IUserDialogs>(UserDialogs.Instance);
             containerRegistry.RegisterSingleton<ILogger, AppCenterLogger>();
             containerRegistry.Register<IDocumentService, DocumentService>();
+            containerRegistry.RegisterSingleton<IRestService, RestService>();
             // RestService asks for IOpenIDOperation and OpenIDOperation for IRestService: the sign-in operation gets a
             // RestService of its own, made without one, and the app's RestService gets that sign-in operation.
             containerRegistry.RegisterInstance<IOpenIDOperation>((OpenIDOperation)Container.Resolve(typeof(OpenIDOperation), (typeof(IRestService), new RestService())));
-            containerRegistry.RegisterSingleton<IRestService, RestService>();
         }
 
         private static void RemovePhiFiles()
