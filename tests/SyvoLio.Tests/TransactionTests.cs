@@ -19,21 +19,24 @@ namespace SyvoLio.Tests
         TabbarPage tabbar;
         TabbarPageViewModel vm;
         ListView list;
+        Label empty;
 
         NavigationPage Nav => (NavigationPage)master.Detail;
 
         // Logs in and opens the Transactions tab, with no filter left over from an earlier start.
-        void OpenTransactions()
+        void OpenTransactions(string user = "jordan", string password = "Jordan#2026")
         {
             ExtensionUtility.transactions = null;
-            master = Harness.LogIn();
+            master = Harness.LogIn(user, password);
             tabbar = (TabbarPage)Nav.CurrentPage;
             vm = (TabbarPageViewModel)tabbar.BindingContext;
-            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource?.Count > 0 && !Acr.UserDialogs.UserDialogs.IsLoading, 20));
+            Assert.True(Harness.WaitUntil(() => vm.TranscationBadgeCount != null && !Acr.UserDialogs.UserDialogs.IsLoading, 20));
             vm.ClearTransactionFilter();
             tabbar.CurrentPage = tabbar.Children[2];
             Assert.True(Harness.WaitUntil(() => vm.LastSelectedIndex == 2));
-            list = ((TranscationPage)((ContentPage)((NavigationPage)tabbar.Children[2]).CurrentPage).Content).FindByName<ListView>("transactionList");
+            var page = (TranscationPage)((ContentPage)((NavigationPage)tabbar.Children[2]).CurrentPage).Content;
+            list = page.FindByName<ListView>("transactionList");
+            empty = (Label)((Grid)page.Content).Children[2];
         }
 
         static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped(view));
@@ -95,7 +98,18 @@ namespace SyvoLio.Tests
             Assert.True(actionRequired > 0);
             Assert.Equal(actionRequired.ToString(), TabBadge.GetBadgeText(tabbar.Children[2]));
             Assert.True(vm.IsActionRequiredVisible);
-            Assert.False(vm.IsEmptyMsgVisible);
+            Assert.False(empty.IsVisible);
+        }
+
+        [Fact]
+        public void ListWithoutTransactionsShowsItsEmptyMessage()
+        {
+            OpenTransactions("riley", "Riley#2026");
+
+            Assert.Empty(list.TemplatedItems);
+            Assert.True(empty.IsVisible);
+            Assert.False(vm.IsActionRequiredVisible);
+            Assert.Equal("0", TabBadge.GetBadgeText(tabbar.Children[2]));
         }
 
         [Theory]
@@ -119,7 +133,7 @@ namespace SyvoLio.Tests
             Leave(f => f.ApplyFilterCommand.Execute(), page);
 
             Assert.Equal(expected, Shown);
-            Assert.Equal(expected == "", vm.IsEmptyMsgVisible);
+            Assert.Equal(expected == "", empty.IsVisible);
             Assert.Equal("filter_white", vm.FilterIcon);
             Assert.Equal((Color)Application.Current.Resources["ApproveColor"], vm.FilterViewBackground);
         }
