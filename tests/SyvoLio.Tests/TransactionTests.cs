@@ -30,13 +30,33 @@ namespace SyvoLio.Tests
             master = Harness.LogIn(user, password);
             tabbar = (TabbarPage)Nav.CurrentPage;
             vm = (TabbarPageViewModel)tabbar.BindingContext;
-            Assert.True(Harness.WaitUntil(() => vm.TranscationBadgeCount != null && !Acr.UserDialogs.UserDialogs.IsLoading, 20));
-            vm.ClearTransactionFilter();
-            tabbar.CurrentPage = tabbar.Children[2];
-            Assert.True(Harness.WaitUntil(() => vm.LastSelectedIndex == 2));
             var page = (TranscationPage)((ContentPage)((NavigationPage)tabbar.Children[2]).CurrentPage).Content;
             list = page.FindByName<ListView>("transactionList");
             empty = (Label)((Grid)page.Content).Children[2];
+            // The start's loading ends with the claim form's data (providers) and the list set once more: wait till it stays.
+            var steady = 0;
+            Assert.True(Harness.WaitUntil(() => vm.ProviderItemSource != null && list.ItemsSource == vm.TransactionItemsSource
+                && list.TemplatedItems.Count == vm.TransactionItemsSource.Count ? ++steady > 6 : (steady = 0) > 0, 20));
+            vm.ClearTransactionFilter();
+            tabbar.CurrentPage = tabbar.Children[2];
+            Assert.True(Harness.WaitUntil(() => vm.LastSelectedIndex == 2));
+        }
+
+        // Opens a popup through `open` and returns its view model.
+        static RGPopupPageViewModel Popup(Action open)
+        {
+            var before = PopupNavigation.Instance.PopupStack.Count;
+            open();
+            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == before + 1
+                && ((RGPopupPageViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext).Title != null));
+            return (RGPopupPageViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+        }
+
+        static void Close(RGPopupPageViewModel popup)
+        {
+            var before = PopupNavigation.Instance.PopupStack.Count;
+            popup.CloseCommand.Execute();
+            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == before - 1));
         }
 
         static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(g => g.SendTapped(view));
@@ -208,13 +228,10 @@ namespace SyvoLio.Tests
             var detail = (TransactionDetailPageViewModel)page.BindingContext;
             Assert.True(detail.IsBothButtonVisible);
 
-            detail.HowToRepayCommand.Execute();
-            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
-            var popup = (RGPopupPageViewModel)PopupNavigation.Instance.PopupStack[0].BindingContext;
+            var popup = Popup(() => detail.HowToRepayCommand.Execute());
             Assert.Equal("How to Repay", popup.Title);
             Assert.Contains("Mail a check", popup.Message);
-            popup.CloseCommand.Execute();
-            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0));
+            Close(popup);
         }
 
         [Fact]
@@ -248,13 +265,11 @@ namespace SyvoLio.Tests
             }
             Tap(next);
             Assert.True(Harness.WaitUntil(() => Nav.CurrentPage is ClaimReviewPage));
-            ((ClaimReviewPageViewModel)Nav.CurrentPage.BindingContext).SubmitClaimCommand.Execute();
+            var review = (ClaimReviewPageViewModel)Nav.CurrentPage.BindingContext;
 
-            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
-            var popup = (RGPopupPageViewModel)PopupNavigation.Instance.PopupStack[0].BindingContext;
+            var popup = Popup(() => review.SubmitClaimCommand.Execute());
             Assert.Equal("Submit Documentation", popup.Title);
-            popup.CloseCommand.Execute();
-            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0));
+            Close(popup);
 
             using var http = new HttpClient();
             var state = JsonNode.Parse(http.GetStringAsync(Harness.ServerAddress + "/stub/state").Result);
