@@ -1,6 +1,6 @@
 // Stand-in for Plugin.Media (CrossMedia.Current): there is no camera or gallery; it hands back the picture file a
 // caller set (copied into the app's temp folder like a fresh shot), or null when none is set (the user cancelled),
-// and records what it was asked.
+// and records what it was asked; with the permission refused it throws Essentials' PermissionException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,6 +92,9 @@ namespace Plugin.Media
 
         public static string PhotoToPick { get; set; }
 
+        // Whether the user lets the app use the camera and the pictures; when not, asking for a photo throws PermissionException.
+        public static bool PermissionGranted { get; set; } = true;
+
         // "TakePhotoAsync" / "PickPhotoAsync", in the order asked.
         public static List<string> Asked { get; } = new List<string>();
 
@@ -109,6 +112,8 @@ namespace Plugin.Media
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
             Record(nameof(TakePhotoAsync));
+            if (!PermissionGranted)
+                throw new Xamarin.Essentials.PermissionException("Camera permission was denied");
             if (!IsCameraAvailable)
                 throw new NotSupportedException();
             return Task.FromResult(Copy(PhotoToTake, options?.Directory, options?.Name));
@@ -117,6 +122,8 @@ namespace Plugin.Media
         public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
         {
             Record(nameof(PickPhotoAsync));
+            if (!PermissionGranted)
+                throw new Xamarin.Essentials.PermissionException("Storage permission was denied");
             return Task.FromResult(Copy(PhotoToPick, null, null));
         }
 
