@@ -357,7 +357,7 @@ namespace Xamarin.Forms
         {
             if (_detached || _applying)
                 return;
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(Apply);
+            Apply();
         }
     }
 }

@@ -163,7 +163,7 @@ namespace Xamarin.Forms
             Rebuild();
         }
 
-        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Device.BeginInvokeOnMainThread(Rebuild);
+        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Rebuild();
 
         public void Rebuild()
         {

@@ -229,7 +229,7 @@ namespace Xamarin.Forms
             var handler = (NotifyCollectionChangedEventHandler)layout.GetValue(HandlerProperty);
             if (handler == null)
             {
-                handler = (s, e) => Device.BeginInvokeOnMainThread(() => Rebuild(layout));
+                handler = (s, e) => Rebuild(layout);
                 layout.SetValue(HandlerProperty, handler);
             }
             if (oldSource is INotifyCollectionChanged oldNotify)

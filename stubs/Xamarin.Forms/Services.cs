@@ -153,6 +153,13 @@ namespace Xamarin.Forms
 
         public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class => Remove(subscriber, message, typeof(TSender), null);
 
+        // What a new process starts with: no subscribers (the launcher stand-in starts the app afresh in one process).
+        public static void ClearSubscribers()
+        {
+            lock (s_subscriptions)
+                s_subscriptions.Clear();
+        }
+
         static void Remove(object subscriber, string message, Type senderType, Type argsType)
         {
             lock (s_subscriptions)
@@ -177,7 +184,41 @@ namespace Xamarin.Forms
         public static string RuntimePlatform => Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
 
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        // No main thread here: what is posted runs at once, unless the platform is busy with main-thread work (MainThreadWork),
+        // in which case it runs once that work is done, as a device's message queue would run it.
+        static readonly AsyncLocal<List<Action>> s_posted = new AsyncLocal<List<Action>>();
+
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            var posted = s_posted.Value;
+            if (posted == null)
+                action();
+            else
+                lock (posted)
+                    posted.Add(action);
+        }
+
+        // Runs work the platform does on the main thread (a navigation, a page being built) and then what it posted.
+        public static async Task MainThreadWork(Func<Task> work)
+        {
+            if (s_posted.Value != null)
+            {
+                await work();
+                return;
+            }
+            var posted = new List<Action>();
+            s_posted.Value = posted;
+            try
+            {
+                await work();
+            }
+            finally
+            {
+                s_posted.Value = null;
+                for (var i = 0; i < posted.Count; i++)
+                    posted[i]();
+            }
+        }
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {

@@ -57,6 +57,11 @@ namespace SyvoLio.Tests
         // Starts the app afresh through the launcher (SplashActivity, MainActivity, App) and returns the activity in front.
         public static Android.App.Activity Start()
         {
+            // A new process: the app's shared state starts empty.
+            foreach (var field in typeof(SyvoLio.Utility.ExtensionUtility).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            App.IsUserLoggedIn = false;
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance = new Rg.Plugins.Popup.Services.PopupNavigation();
             return AndroidLauncher.Launcher.Launch(TimeSpan.FromSeconds(30));
         }
 

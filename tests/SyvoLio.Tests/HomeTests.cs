@@ -84,6 +84,9 @@ namespace SyvoLio.Tests
         public void ChoosingAnotherEmployerInTheMenuReloadsHomeTransactionsAndMessagesForIt()
         {
             var (master, home, vm) = OpenHome();
+            var menu = (MasterPageViewModel)master.BindingContext;
+            Assert.True(Harness.WaitUntil(() => menu.SwitchEmployerIsVisible));
+            Assert.Equal("Hello, Jordan!", menu.FirstName);
             master.IsPresented = true;
             var picker = All<Picker>(((ContentPage)master.Master).Content).Single();
             Assert.Equal(new[] { "Acme Manufacturing", "Brightside Health" }, picker.Items);

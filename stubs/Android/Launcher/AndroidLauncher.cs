@@ -32,6 +32,7 @@ namespace AndroidLauncher
             List<Activity> running;
             lock (Activity.BackStack) running = Activity.BackStack.ToList();
             running.ForEach(a => a.Finish());
+            MessagingCenter.ClearSubscribers();
 
             Xamarin.Essentials.AppInfo.PackageName = Package;
             Directory.CreateDirectory(Path.Combine(DataDir, "cache"));

@@ -38,7 +38,7 @@ namespace Prism.Navigation
             try
             {
                 var segments = new Queue<string>(name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
-                await Navigate(name.StartsWith("/") ? null : Page ?? Application.Current.MainPage, segments, parameters);
+                await Device.MainThreadWork(() => Navigate(name.StartsWith("/") ? null : Page ?? Application.Current.MainPage, segments, parameters));
                 return new NavigationResult { Success = true };
             }
             catch (Exception ex)
