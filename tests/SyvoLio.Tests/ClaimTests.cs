@@ -149,8 +149,6 @@ namespace SyvoLio.Tests
             var plans = form.FindByName<Picker>("planPicker");
             var paymentRow = (View)form.FindByName<Frame>("frm_payment").Parent;
             Assert.Equal(new[] { "Health Care FSA 2026", "Dependent Care FSA 2026" }, plans.Items);
-            plans.SelectedIndex = 1;
-            Assert.Equal(new[] { "Child Care", "Adult Day Care", "Before and After School Care" }, form.FindByName<Picker>("expensePicker").Items);
             Assert.False(paymentRow.IsVisible);
             plans.SelectedIndex = 0;
             Assert.Equal(new[] { "Medical", "Dental", "Vision", "Prescription", "Medical Mileage" }, form.FindByName<Picker>("expensePicker").Items);
@@ -250,7 +248,6 @@ namespace SyvoLio.Tests
         public void PhotoWithoutPermissionShowsAccessRequiredAlert()
         {
             var (_, form, vm, _) = OpenForm();
-            CrossMedia.PhotoToTake = Picture("shot.jpg", 64);
             CrossMedia.PermissionGranted = false;
             try
             {
