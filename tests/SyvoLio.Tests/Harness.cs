@@ -74,8 +74,11 @@ namespace SyvoLio.Tests
             Xamarin.Essentials.WebAuthenticator.UserName = user;
             Xamarin.Essentials.WebAuthenticator.Password = password;
             var login = (SyvoLio.Views.LoginPage)Shown;
+            lock (Acr.UserDialogs.UserDialogs.LoadingTexts) Acr.UserDialogs.UserDialogs.LoadingTexts.Clear();
             ((System.Windows.Input.ICommand)login.BindingContext.GetType().GetProperty("LoginCommand").GetValue(login.BindingContext)).Execute(null);
             Assert.True(WaitUntil(() => Application.Current.MainPage is SyvoLio.Views.MasterPage, 30), "the menu page did not show");
+            // The tabs load the employee's data once the menu page shows ("Initializing..."); wait for it to end.
+            WaitUntil(() => { lock (Acr.UserDialogs.UserDialogs.LoadingTexts) return Acr.UserDialogs.UserDialogs.LoadingTexts.LastOrDefault() == "Initializing..." && !Acr.UserDialogs.UserDialogs.IsLoading; }, 30);
             return (SyvoLio.Views.MasterPage)Application.Current.MainPage;
         }
     }
