@@ -63,7 +63,7 @@ namespace Xamarin.Forms
         internal void Apply(BindableObject target)
         {
             if (!TargetType.IsInstanceOfType(target))
-                throw new InvalidOperationException($"Style TargetType {TargetType.FullName} is not compatible with element target type {target.GetType().FullName}");
+                System.Diagnostics.Debug.WriteLine($"Styles: Style TargetType {TargetType.FullName} is not compatible with element target type {target.GetType().FullName}");
             foreach (var style in Chain())
             {
                 foreach (var setter in style.Setters)
