@@ -21,6 +21,7 @@ namespace SyvoLio.Tests
         // Logs in, waits until the home answer reached the menu and shows the given tab.
         static MasterPage LogIn(string user = "jordan", string password = "Jordan#2026", int tab = 2)
         {
+            ExtensionUtility.selectedEmployer = null;
             var master = Harness.LogIn(user, password);
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
             var vm = (TabbarPageViewModel)tabbar.BindingContext;
@@ -34,14 +35,14 @@ namespace SyvoLio.Tests
 
         static List<string> Entries(MasterPage master) => ((IEnumerable<MasterPageList>)Drawer(master).ItemsSource).Select(e => e.Title).ToList();
 
-        // Opens the drawer and taps the entry with that title; returns the page shown then.
-        static T Open<T>(MasterPage master, string title) where T : Page
+        // Opens the drawer and taps the entry with that title; returns the page that replaced the tabs.
+        static Page Open(MasterPage master, string title)
         {
             master.IsPresented = true;
             var cell = (ViewCell)Drawer(master).TemplatedItems[Entries(master).IndexOf(title)];
             Tap(((StackLayout)cell.View).Children[0]);
-            Assert.True(Harness.WaitUntil(() => Harness.Shown is T), $"{title}: {Harness.Shown}");
-            return (T)Harness.Shown;
+            Assert.True(Harness.WaitUntil(() => !(master.Detail is NavigationPage)), title);
+            return master.Detail;
         }
 
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
@@ -86,13 +87,204 @@ namespace SyvoLio.Tests
         {
             var master = LogIn(user, password);
 
-            var page = Open<ProfilePage>(master, "My Profile");
+            var page = Open(master, "My Profile");
 
             var card = page.FindByName<StackLayout>("sl_Card1");
             Assert.True(Harness.WaitUntil(() => Texts(card.Children[0]) == emailMobile && Texts(card.Children[1]) == phones), Texts(card));
             Assert.Equal(address, Texts(All(page).OfType<StackLayout>().First(s => BindableLayout.GetItemsSource(s) is IEnumerable<string>)));
             Press(page, ((ProfilePageViewModel)page.BindingContext).CloseCommand);
             AssertBackAtTab(master, 2);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UsingMyAccountShowsThePlansEntriesAndOpensTheirAddressInTheBrowserThenBackClosesIt(bool androidBack)
+        {
+            var master = LogIn();
+            var page = Open(master, "Using My Account");
+            var vm = (UsingMyAccountPageViewModel)page.BindingContext;
+            Assert.Equal(new[] { true, true, false, true }, new[] { vm.IsFSAVisible, vm.IsCAVisible, vm.IsHRAVisible, vm.IsHSAVisible });
+
+            Tap(All(page).OfType<Frame>().Single(f => f.IsVisible && Texts(f) == "Using your Commuter Account"));
+            Assert.True(Harness.WaitUntil(() => master.Navigation.ModalStack.LastOrDefault() is UsingAccountURLPage));
+            var url = (UsingAccountURLPage)master.Navigation.ModalStack.Last();
+            var urlVm = (UsingAccountURLPageViewModel)url.BindingContext;
+            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], urlVm.SelectedWebLink);
+            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], ((UrlWebViewSource)All(url).OfType<WebView>().Single().Source).Url);
+            Press(url, urlVm.OpenBrowserCommand);
+            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], Browser.OpenedUris.Last());
+
+            if (androidBack)
+                Activity.Resumed.OnBackPressed();
+            else
+                Press(url, urlVm.BackCommand);
+            Assert.True(Harness.WaitUntil(() => master.Navigation.ModalStack.Count == 0));
+            Assert.Same(page, Harness.Shown);
+
+            if (androidBack)
+                Activity.Resumed.OnBackPressed();
+            else
+                Press(page, vm.CloseCommand);
+            AssertBackAtTab(master, 2);
+        }
+
+        // Sends a message about the chosen plan and topic: only the topics valid for the plan's type are offered, and those
+        // needing a benefits card only for a plan with a card.
+        [Theory]
+        [InlineData(null, 0, "Claims and reimbursements|Benefits card|Contributions and deposits|Something else")]
+        [InlineData(null, 2, "Benefits card|Contributions and deposits|HSA investments and statements|Something else")]
+        [InlineData(null, 3, "Contributions and deposits|Transit and parking orders|Something else")]
+        [InlineData("Brightside Health", 0, "Claims and reimbursements|Contributions and deposits|Something else")]
+        [InlineData("Brightside Health", 1, "Claims and reimbursements|Something else")]
+        public void ContactUsSendsAMessageAboutAPlanAndOneOfItsTopicsThenClearsTheForm(string employer, int plan, string topics)
+        {
+            var master = LogIn();
+            if (employer != null)
+                ((TabbarPageViewModel)((NavigationPage)master.Detail).CurrentPage.BindingContext).CallAllApi(employer).Wait();
+            var page = Open(master, "Contact Us");
+            var (account, topic, message) = (page.FindByName<Picker>("accountPicker"), page.FindByName<Picker>("typePicker"), page.FindByName<Editor>("msgeditor"));
+            Assert.True(Harness.WaitUntil(() => account.Items.Count > 0 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            Assert.Equal(ExtensionUtility.homeResults.plans.Select(p => p.planName), account.Items);
+
+            account.SelectedIndex = plan;
+            Assert.Equal(topics, string.Join("|", topic.Items));
+            topic.SelectedIndex = 0;
+            message.Text = "Please call me.";
+            Assert.Equal("985 characters remaining", Text((Label)page.FindByName<Span>("remainingCharSpan").Parent.Parent));
+            var dialogs = Page.Dialogs.Count;
+            Tap(page.FindByName<Label>("lblSubmit").Parent);
+
+            Assert.True(Harness.WaitUntil(() => Page.Dialogs.Count > dialogs));
+            Assert.Equal("Your message has been sent.", Page.Dialogs.Last().Message);
+            var sent = Posted("contactUs").Last();
+            Assert.Equal((ExtensionUtility.homeResults.plans[plan].planType, topics.Split('|')[0], "Please call me."), ((string)sent["planType"], (string)sent["topic"], (string)sent["messageBody"]));
+            Assert.Equal((-1, ""), (account.SelectedIndex, message.Text));
+        }
+
+        [Theory]
+        [InlineData("Contact Us", "msgeditor", "contactUs", "lblAccount|lblType|lblMsg")]
+        [InlineData("Provide App Feedback", "msgEditor", "feedback", "lblMsg")]
+        public void ContactUsAndFeedbackRefuseEmptyFieldsKeepTheMessageTo1000CharactersAndShowARefusedSubmit(string entry, string editor, string posted, string refusals)
+        {
+            var page = Open(LogIn(), entry);
+            var (message, account) = (page.FindByName<Editor>(editor), page.FindByName<Picker>("accountPicker"));
+            Assert.True(Harness.WaitUntil(() => (account?.Items.Count ?? 1) > 0 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            var (dialogs, sent) = (Page.Dialogs.Count, Posted(posted).Count);
+            var submit = page.FindByName<Label>("lblSubmit").Parent;
+
+            Tap(submit);
+
+            Assert.All(refusals.Split('|'), name => Assert.True(page.FindByName<Label>(name).IsVisible, name));
+            if (account != null)
+                (account.SelectedIndex, page.FindByName<Picker>("typePicker").SelectedIndex) = (0, 0);
+            message.Text = new string('x', 1001);
+            Assert.Equal(1000, message.Text.Length);
+            Assert.Equal("0 characters remaining", Text((Label)page.FindByName<Span>("remainingCharSpan").Parent.Parent));
+            Assert.Equal(dialogs, Page.Dialogs.Count);
+
+            message.Text = "   ";
+            Tap(submit);
+
+            Assert.True(Harness.WaitUntil(() => Page.Dialogs.Count > dialogs));
+            Assert.Equal(("Error", "Something went wrong. Please try again."), (Page.Dialogs.Last().Title, Page.Dialogs.Last().Message));
+            Assert.Equal(sent, Posted(posted).Count);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+        }
+
+        [Fact]
+        public void FeedbackSendsTheMessageAndShowsTheConfirmation()
+        {
+            var master = LogIn();
+            var page = Open(master, "Provide App Feedback");
+            var editor = page.FindByName<Editor>("msgEditor");
+
+            editor.Text = "Works well.";
+            Tap(page.FindByName<Label>("lblSubmit").Parent);
+
+            Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
+            Assert.Equal("Confirmation|Thank you for your feedback.", Texts(PopupNavigation.Instance.PopupStack[0]));
+            Assert.Equal("Works well.", (string)Posted("feedback").Last()["messageBody"]);
+            Assert.Equal("", editor.Text);
+            PopupNavigation.Instance.PopAllAsync().Wait();
+            Press(page, ((FeedbackPageViewModel)page.BindingContext).BackCommand);
+            AssertBackAtTab(master, 2);
+        }
+
+        [Theory]
+        [InlineData(true, true)]
+        [InlineData(false, false)]
+        public void SettingsShowTheNotificationStateOpenTheAppSettingsAndTurnBiometricLogInOnWhereAvailable(bool notifications, bool biometrics)
+        {
+            var master = LogIn();
+            NotificationManager.NotificationsEnabled = notifications;
+            CrossFingerprint.Availability = biometrics ? FingerprintAvailability.Available : FingerprintAvailability.NoFingerprint;
+            try
+            {
+                var page = Open(master, "Settings");
+                var biometricSwitch = page.FindByName<Switch>("biomeric_switch");
+
+                Assert.Equal(notifications ? "App notifications are on" : "App notifications are off", page.FindByName<Label>("notificationTxtMsg").Text);
+                Assert.StartsWith(notifications ? "To turn off" : "To turn on", page.FindByName<Span>("notificationTxtLbl").Text);
+                Assert.True(Harness.WaitUntil(() => biometricSwitch.IsEnabled == biometrics));
+                Press(page, ((SettingsPageViewModel)page.BindingContext).SettingsCommand);
+                Assert.Equal("android.settings.APPLICATION_DETAILS_SETTINGS", Android.Content.Context.StartedIntents.Last().Action);
+
+                Tap(biometricSwitch.Parent);
+                if (biometrics)
+                {
+                    biometricSwitch.IsToggled = true;
+                    Assert.True((bool)Application.Current.Properties["Is_Biometric_On"]);
+                    biometricSwitch.IsToggled = false;
+                }
+                else
+                    Assert.Equal("Please configure the notification settings of your device.", Plugin.Toast.CrossToastPopUp.Shown.Last().Message);
+                Assert.False(Application.Current.Properties.ContainsKey("Is_Biometric_On"));
+
+                Activity.Resumed.OnBackPressed();
+                AssertBackAtTab(master, 2);
+            }
+            finally
+            {
+                NotificationManager.NotificationsEnabled = true;
+                CrossFingerprint.Availability = FingerprintAvailability.NoFingerprint;
+            }
+        }
+
+        [Theory]
+        [InlineData("jordan", "Jordan#2026", true)]
+        [InlineData("casey", "Casey#2026", false)]
+        public void ViewHsaStatementsIsInTheMenuOnlyForHsaPlansAndGoesBackToTheTab(string user, string password, bool shown)
+        {
+            var master = LogIn(user, password);
+            // The menu takes the home answer that comes while it is the main page: the tabs load again when a menu page closes.
+            var menu = (MasterPageViewModel)master.BindingContext;
+            menu.ChangeCompanyList = null;
+            var profile = Open(master, "My Profile");
+            Press(profile, ((ProfilePageViewModel)profile.BindingContext).CloseCommand);
+            Assert.True(Harness.WaitUntil(() => menu.ChangeCompanyList != null));
+
+            Assert.Equal(shown, Entries(master).Contains("View HSA Statements"));
+            if (shown)
+            {
+                var page = Open(master, "View HSA Statements");
+                Assert.Equal(5, page.FindByName<ListView>("statementList").TemplatedItems.Count);
+                Press(page, ((ViewStatementPageViewModel)page.BindingContext).BackCommand);
+                AssertBackAtTab(master, 2);
+            }
+        }
+
+        [Fact]
+        public void TermsOfUseAndPrivacyStatementOpenTheirAddresses()
+        {
+            var master = LogIn();
+            var links = All(master.Master).OfType<Label>().ToList();
+
+            Tap(links.Single(l => l.Text == "Terms of Use"));
+            Tap(links.Single(l => l.Text == "Privacy Statement"));
+
+            Assert.Equal(new[] { "https://www.benefitsportal.example/termsofuse-ma", "https://www.benefitsportal.example/privacystatement-ma" },
+                Device.OpenedUris.TakeLast(2).Select(u => u.ToString()));
         }
     }
 }

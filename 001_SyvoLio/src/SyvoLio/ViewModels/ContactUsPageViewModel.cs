@@ -169,7 +169,7 @@ namespace SyvoLio.ViewModels
                     {
                         if (result.Result.topics?.Count > 0 && selectedAccount != null)
                         {
-                            if (selectedAccount.cardStatus != null)
+                            if (!string.IsNullOrEmpty(selectedAccount.cardStatus))
                             {
                                 List<string> typeLabel = result.Result.topics
                                     .Where(x => x.validPlanTypes.Contains(selectedAccount.planType))
@@ -178,7 +178,7 @@ namespace SyvoLio.ViewModels
                                 TypeItemSource = new ObservableCollection<string>(typeLabel);
                             }
 
-                            if (selectedAccount.cardStatus == null)
+                            if (string.IsNullOrEmpty(selectedAccount.cardStatus))
                             {
                                 List<string> localDataList = new List<string>();
                                 List<Topic> requiredBenefitsList = result.Result.topics.Where(x => x.requiresBenefitsCard == false).ToList();

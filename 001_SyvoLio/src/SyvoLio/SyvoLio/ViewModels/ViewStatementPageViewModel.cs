@@ -19,7 +19,7 @@ namespace SyvoLio.ViewModels
             set { SetProperty(ref statementItemsSource, value); }
         }
         private DelegateCommand backCommand;
-        public DelegateCommand BackCommand => backCommand ?? (backCommand = new DelegateCommand(async () => await ExecuteBackCommand()));
+        public DelegateCommand BackCommand => backCommand ?? (backCommand = new DelegateCommand(ExecuteCommonBackCommandForHamburgerMenus));
 
         public ViewStatementPageViewModel(INavigationService navigationService, IRestService restService, IUserDialogs userDialogs, IPageDialogService pageDialogService) : base(navigationService, restService, pageDialogService, userDialogs)
         {
