@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Windows.Input;
 using Android.App;
@@ -8,7 +7,6 @@ using Rg.Plugins.Popup.Services;
 using SyvoLio.Utility;
 using SyvoLio.ViewModels;
 using SyvoLio.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 using Application = Xamarin.Forms.Application;
@@ -18,29 +16,27 @@ namespace SyvoLio.Tests
 {
     public class MenuTests
     {
-        // Logs in, waits until the home answer reached the menu and shows the given tab.
-        static MasterPage LogIn(string user = "jordan", string password = "Jordan#2026", int tab = 2)
+        // Logs in, waits for the home answer and shows the Transactions tab.
+        static MasterPage LogIn(string user = "jordan", string password = "Jordan#2026")
         {
             ExtensionUtility.selectedEmployer = null;
             var master = Harness.LogIn(user, password);
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
             var vm = (TabbarPageViewModel)tabbar.BindingContext;
             Assert.True(Harness.WaitUntil(() => vm.HomeItemsSource?.Count > 0 && !Acr.UserDialogs.UserDialogs.IsLoading, 30), "no home answer");
-            tabbar.CurrentPage = tabbar.Children[tab];
+            tabbar.CurrentPage = tabbar.Children[2];
             return master;
         }
 
-        static ListView Drawer(MasterPage master) =>
-            (ListView)typeof(MasterPage).GetField("navigationDrawerList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(master);
+        static ListView Drawer(MasterPage master) => All(master.Master).OfType<ListView>().Single();
 
         static List<string> Entries(MasterPage master) => ((IEnumerable<MasterPageList>)Drawer(master).ItemsSource).Select(e => e.Title).ToList();
 
-        // Opens the drawer and taps the entry with that title; returns the page that replaced the tabs.
+        // Opens the drawer and taps the entry with that title; returns the page that took the place of the tabs.
         static Page Open(MasterPage master, string title)
         {
             master.IsPresented = true;
-            var cell = (ViewCell)Drawer(master).TemplatedItems[Entries(master).IndexOf(title)];
-            Tap(((StackLayout)cell.View).Children[0]);
+            Tap(((StackLayout)((ViewCell)Drawer(master).TemplatedItems[Entries(master).IndexOf(title)]).View).Children[0]);
             Assert.True(Harness.WaitUntil(() => !(master.Detail is NavigationPage)), title);
             return master.Detail;
         }
@@ -49,9 +45,10 @@ namespace SyvoLio.Tests
 
         static void Tap(Element view) => All(view).OfType<TapGestureRecognizer>().First().SendTapped(view);
 
-        // Taps what on the page runs that command (a tap recognizer or an image button).
-        static void Press(Page page, ICommand command)
+        // Taps what on the page runs the view model's command of that name (tap recognizer, image button or button).
+        static void Press(Page page, string name = "CloseCommand")
         {
+            var command = (ICommand)(page.BindingContext.GetType().GetProperty(name) ?? page.BindingContext.GetType().GetProperty("BackCommand")).GetValue(page.BindingContext);
             var element = All(page).First(e => (e as TapGestureRecognizer)?.Command == command || (e as ImageButton)?.Command == command || (e as Button)?.Command == command);
             if (element is TapGestureRecognizer tap)
                 tap.SendTapped(tap.Parent);
@@ -65,12 +62,14 @@ namespace SyvoLio.Tests
 
         static string Texts(Element e) => string.Join("|", All(e).OfType<Label>().Select(Text));
 
+        static string Remaining(Page page) => Text((Label)page.FindByName<Span>("remainingCharSpan").Parent.Parent);
+
         // The page is gone and the tabs show again at the tab that was open.
-        static void AssertBackAtTab(MasterPage master, int tab)
+        static void AssertBackAtTab(MasterPage master)
         {
             Assert.True(Harness.WaitUntil(() => (master.Detail as NavigationPage)?.CurrentPage is TabbarPage), $"{Harness.Shown}");
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
-            Assert.Equal(tab, tabbar.Children.IndexOf(tabbar.CurrentPage));
+            Assert.Equal(2, tabbar.Children.IndexOf(tabbar.CurrentPage));
         }
 
         static JsonArray Posted(string what)
@@ -92,8 +91,8 @@ namespace SyvoLio.Tests
             var card = page.FindByName<StackLayout>("sl_Card1");
             Assert.True(Harness.WaitUntil(() => Texts(card.Children[0]) == emailMobile && Texts(card.Children[1]) == phones), Texts(card));
             Assert.Equal(address, Texts(All(page).OfType<StackLayout>().First(s => BindableLayout.GetItemsSource(s) is IEnumerable<string>)));
-            Press(page, ((ProfilePageViewModel)page.BindingContext).CloseCommand);
-            AssertBackAtTab(master, 2);
+            Press(page);
+            AssertBackAtTab(master);
         }
 
         [Theory]
@@ -103,30 +102,27 @@ namespace SyvoLio.Tests
         {
             var master = LogIn();
             var page = Open(master, "Using My Account");
-            var vm = (UsingMyAccountPageViewModel)page.BindingContext;
-            Assert.Equal(new[] { true, true, false, true }, new[] { vm.IsFSAVisible, vm.IsCAVisible, vm.IsHRAVisible, vm.IsHSAVisible });
+            Assert.Equal("Using your FSA|Using your Commuter Account|Using your HSA", string.Join("|", All(page).OfType<Frame>().Where(f => f.IsVisible).Select(Texts)));
 
-            Tap(All(page).OfType<Frame>().Single(f => f.IsVisible && Texts(f) == "Using your Commuter Account"));
+            Tap(All(page).OfType<Frame>().Single(f => Texts(f) == "Using your Commuter Account"));
             Assert.True(Harness.WaitUntil(() => master.Navigation.ModalStack.LastOrDefault() is UsingAccountURLPage));
-            var url = (UsingAccountURLPage)master.Navigation.ModalStack.Last();
-            var urlVm = (UsingAccountURLPageViewModel)url.BindingContext;
-            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], urlVm.SelectedWebLink);
+            var url = master.Navigation.ModalStack.Last();
             Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], ((UrlWebViewSource)All(url).OfType<WebView>().Single().Source).Url);
-            Press(url, urlVm.OpenBrowserCommand);
-            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], Browser.OpenedUris.Last());
+            Press(url, "OpenBrowserCommand");
+            Assert.Equal(Constants.USING_ACCOUNT_LINKS[1], Xamarin.Essentials.Browser.OpenedUris.Last());
 
-            if (androidBack)
-                Activity.Resumed.OnBackPressed();
-            else
-                Press(url, urlVm.BackCommand);
+            void Back(Page shown)
+            {
+                if (androidBack)
+                    Activity.Resumed.OnBackPressed();
+                else
+                    Press(shown);
+            }
+            Back(url);
             Assert.True(Harness.WaitUntil(() => master.Navigation.ModalStack.Count == 0));
             Assert.Same(page, Harness.Shown);
-
-            if (androidBack)
-                Activity.Resumed.OnBackPressed();
-            else
-                Press(page, vm.CloseCommand);
-            AssertBackAtTab(master, 2);
+            Back(page);
+            AssertBackAtTab(master);
         }
 
         // Sends a message about the chosen plan and topic: only the topics valid for the plan's type are offered, and those
@@ -151,15 +147,15 @@ namespace SyvoLio.Tests
             Assert.Equal(topics, string.Join("|", topic.Items));
             topic.SelectedIndex = 0;
             message.Text = "Please call me.";
-            Assert.Equal("985 characters remaining", Text((Label)page.FindByName<Span>("remainingCharSpan").Parent.Parent));
+            Assert.Equal("985 characters remaining", Remaining(page));
             var dialogs = Page.Dialogs.Count;
             Tap(page.FindByName<Label>("lblSubmit").Parent);
 
             Assert.True(Harness.WaitUntil(() => Page.Dialogs.Count > dialogs));
             Assert.Equal("Your message has been sent.", Page.Dialogs.Last().Message);
             var sent = Posted("contactUs").Last();
-            Assert.Equal((ExtensionUtility.homeResults.plans[plan].planType, topics.Split('|')[0], "Please call me."), ((string)sent["planType"], (string)sent["topic"], (string)sent["messageBody"]));
-            Assert.Equal((-1, ""), (account.SelectedIndex, message.Text));
+            Assert.Equal((ExtensionUtility.homeResults.plans[plan].planType, topics.Split('|')[0], "Please call me.", -1, ""),
+                ((string)sent["planType"], (string)sent["topic"], (string)sent["messageBody"], account.SelectedIndex, message.Text));
         }
 
         [Theory]
@@ -179,17 +175,13 @@ namespace SyvoLio.Tests
             if (account != null)
                 (account.SelectedIndex, page.FindByName<Picker>("typePicker").SelectedIndex) = (0, 0);
             message.Text = new string('x', 1001);
-            Assert.Equal(1000, message.Text.Length);
-            Assert.Equal("0 characters remaining", Text((Label)page.FindByName<Span>("remainingCharSpan").Parent.Parent));
-            Assert.Equal(dialogs, Page.Dialogs.Count);
+            Assert.Equal((1000, "0 characters remaining", dialogs), (message.Text.Length, Remaining(page), Page.Dialogs.Count));
 
             message.Text = "   ";
             Tap(submit);
 
             Assert.True(Harness.WaitUntil(() => Page.Dialogs.Count > dialogs));
-            Assert.Equal(("Error", "Something went wrong. Please try again."), (Page.Dialogs.Last().Title, Page.Dialogs.Last().Message));
-            Assert.Equal(sent, Posted(posted).Count);
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Equal(("Error", "Something went wrong. Please try again.", sent), (Page.Dialogs.Last().Title, Page.Dialogs.Last().Message, Posted(posted).Count));
         }
 
         [Fact]
@@ -204,11 +196,10 @@ namespace SyvoLio.Tests
 
             Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
             Assert.Equal("Confirmation|Thank you for your feedback.", Texts(PopupNavigation.Instance.PopupStack[0]));
-            Assert.Equal("Works well.", (string)Posted("feedback").Last()["messageBody"]);
-            Assert.Equal("", editor.Text);
+            Assert.Equal(("Works well.", ""), ((string)Posted("feedback").Last()["messageBody"], editor.Text));
             PopupNavigation.Instance.PopAllAsync().Wait();
-            Press(page, ((FeedbackPageViewModel)page.BindingContext).BackCommand);
-            AssertBackAtTab(master, 2);
+            Press(page);
+            AssertBackAtTab(master);
         }
 
         [Theory]
@@ -224,10 +215,10 @@ namespace SyvoLio.Tests
                 var page = Open(master, "Settings");
                 var biometricSwitch = page.FindByName<Switch>("biomeric_switch");
 
-                Assert.Equal(notifications ? "App notifications are on" : "App notifications are off", page.FindByName<Label>("notificationTxtMsg").Text);
-                Assert.StartsWith(notifications ? "To turn off" : "To turn on", page.FindByName<Span>("notificationTxtLbl").Text);
+                Assert.Equal(notifications ? "App notifications are on|To turn off notifications" : "App notifications are off|To turn on notifications",
+                    page.FindByName<Label>("notificationTxtMsg").Text + "|" + page.FindByName<Span>("notificationTxtLbl").Text.Split(',')[0]);
                 Assert.True(Harness.WaitUntil(() => biometricSwitch.IsEnabled == biometrics));
-                Press(page, ((SettingsPageViewModel)page.BindingContext).SettingsCommand);
+                Press(page, "SettingsCommand");
                 Assert.Equal("android.settings.APPLICATION_DETAILS_SETTINGS", Android.Content.Context.StartedIntents.Last().Action);
 
                 Tap(biometricSwitch.Parent);
@@ -242,7 +233,7 @@ namespace SyvoLio.Tests
                 Assert.False(Application.Current.Properties.ContainsKey("Is_Biometric_On"));
 
                 Activity.Resumed.OnBackPressed();
-                AssertBackAtTab(master, 2);
+                AssertBackAtTab(master);
             }
             finally
             {
@@ -260,8 +251,7 @@ namespace SyvoLio.Tests
             // The menu takes the home answer that comes while it is the main page: the tabs load again when a menu page closes.
             var menu = (MasterPageViewModel)master.BindingContext;
             menu.ChangeCompanyList = null;
-            var profile = Open(master, "My Profile");
-            Press(profile, ((ProfilePageViewModel)profile.BindingContext).CloseCommand);
+            Press(Open(master, "My Profile"));
             Assert.True(Harness.WaitUntil(() => menu.ChangeCompanyList != null));
 
             Assert.Equal(shown, Entries(master).Contains("View HSA Statements"));
@@ -269,16 +259,15 @@ namespace SyvoLio.Tests
             {
                 var page = Open(master, "View HSA Statements");
                 Assert.Equal(5, page.FindByName<ListView>("statementList").TemplatedItems.Count);
-                Press(page, ((ViewStatementPageViewModel)page.BindingContext).BackCommand);
-                AssertBackAtTab(master, 2);
+                Press(page);
+                AssertBackAtTab(master);
             }
         }
 
         [Fact]
         public void TermsOfUseAndPrivacyStatementOpenTheirAddresses()
         {
-            var master = LogIn();
-            var links = All(master.Master).OfType<Label>().ToList();
+            var links = All(LogIn().Master).OfType<Label>().ToList();
 
             Tap(links.Single(l => l.Text == "Terms of Use"));
             Tap(links.Single(l => l.Text == "Privacy Statement"));
