@@ -16,10 +16,10 @@ namespace SyvoLio.Tests
 {
     public class MenuTests
     {
-        // Logs in, waits for the home answer and shows the Transactions tab.
+        // Logs in (app statics as a new process has them), waits for the home answer and shows the Transactions tab.
         static MasterPage LogIn(string user = "jordan", string password = "Jordan#2026")
         {
-            ExtensionUtility.selectedEmployer = null;
+            (ExtensionUtility.selectedEmployer, ExtensionUtility.currentPageName) = (null, null);
             var master = Harness.LogIn(user, password);
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
             var vm = (TabbarPageViewModel)tabbar.BindingContext;
