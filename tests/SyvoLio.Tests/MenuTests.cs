@@ -20,6 +20,8 @@ namespace SyvoLio.Tests
         static MasterPage LogIn(string user = "jordan", string password = "Jordan#2026")
         {
             (ExtensionUtility.selectedEmployer, ExtensionUtility.currentPageName) = (null, null);
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAllAsync().Wait();
             var master = Harness.LogIn(user, password);
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
             var vm = (TabbarPageViewModel)tabbar.BindingContext;
