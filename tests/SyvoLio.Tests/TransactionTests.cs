@@ -270,6 +270,7 @@ namespace SyvoLio.Tests
             var popup = Popup(() => review.SubmitClaimCommand.Execute());
             Assert.Equal("Submit Documentation", popup.Title);
             Close(popup);
+            Assert.True(Harness.WaitUntil(() => !(Nav.CurrentPage is ClaimReviewPage)));
 
             using var http = new HttpClient();
             var state = JsonNode.Parse(http.GetStringAsync(Harness.ServerAddress + "/stub/state").Result);

@@ -46,7 +46,11 @@ namespace SyvoLio.ViewModels.Popup
             else if (parameters.ContainsKey("feedback"))
                 Show(AppResources.Confirmation, AppResources.Feedback_success_msg, "feedback", parameters);
             else if (parameters.ContainsKey("submitDocument"))
-                Show(AppResources.Submit_Document_Confirm_Title, AppResources.Submit_Document_Confirm_Msg, "submitDocument", parameters);
+            {
+                // The review page finishes on "confirm", for documentation as for a claim.
+                Show(AppResources.Submit_Document_Confirm_Title, AppResources.Submit_Document_Confirm_Msg);
+                backParameters.Add("confirm", parameters["submitDocument"]);
+            }
             else if (parameters.ContainsKey("terms"))
                 Show(AppResources.Terms_Conditions, AppResources.Submit_Terms_Condition);
             else if (parameters.ContainsKey("HowToRepay"))
