@@ -301,11 +301,9 @@ namespace SyvoLio.Tests
             Assert.Equal("receipt.pdf", (string)Posted("uploads").Single(u => (string)u["documentId"] == document)["fileName"]);
             Assert.True(Harness.WaitUntil(() => tabs.CurrentPage == tabs.Children[0] && Harness.Shown is ContentPage));
 
-            // The tabs keep the transactions they loaded for the session: at the next log in the claim is listed, pending.
-            tabs = LogIn();
             tabs.CurrentPage = tabs.Children[2];
-            Assert.Contains(((TabbarPageViewModel)tabs.BindingContext).TransactionItemsSource,
-                t => t.claimFormId == (string)claim["claimFormId"] && t.status == "Pending" && t.provider == "Lakeside Pharmacy");
+            Assert.True(Harness.WaitUntil(() => ((TabbarPageViewModel)tabs.BindingContext).TransactionItemsSource.Any(
+                t => t.claimFormId == (string)claim["claimFormId"] && t.status == "Pending" && t.provider == "Lakeside Pharmacy")));
         }
 
         [Fact]

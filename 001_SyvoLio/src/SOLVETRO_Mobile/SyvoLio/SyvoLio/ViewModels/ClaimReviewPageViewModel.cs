@@ -291,6 +291,7 @@ namespace SyvoLio.ViewModels
                     return;
                 }
                 ExtensionUtility.planNametoSubmit = String.Empty;
+                ExtensionUtility.transactions = null;
                 NavigationParameters parameter = new NavigationParameters();
                 parameter.Add("confirm", AppResources.Confirmation);
                 await navigationService.NavigateAsync("RGPopupPage", parameter);
