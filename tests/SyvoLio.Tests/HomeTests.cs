@@ -67,7 +67,9 @@ namespace SyvoLio.Tests
             Assert.False(vm.EmptyMsgIsVisible || vm.NoNetworkMsgIsVisible);
             // badges: Action Required transactions and unread messages
             var tabs = Tabs(master).Children;
-            Assert.Equal(("2", "2"), (TabBadge.GetBadgeText(tabs[2]), TabBadge.GetBadgeText(tabs[3])));
+            var actionRequired = vm.MainTransactionItemsSource.Count(t => t.status == "Action Required");
+            Assert.True(actionRequired > 0);
+            Assert.Equal((actionRequired.ToString(), "2"), (TabBadge.GetBadgeText(tabs[2]), TabBadge.GetBadgeText(tabs[3])));
         }
 
         [Fact]
