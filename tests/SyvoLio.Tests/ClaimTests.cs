@@ -177,6 +177,7 @@ namespace SyvoLio.Tests
             var vm = (TabbarPageViewModel)tabs.BindingContext;
             vm.CallAllApi("Brightside Health").Wait();
             vm.NavigateToHomeDetailsPage(vm.HomeItemsSource.Single(p => p.planName == "Health Reimbursement Arrangement 2026")).Wait();
+            Assert.True(Harness.WaitUntil(() => Harness.Shown.BindingContext is AccountDetailPageViewModel && PopupNavigation.Instance.PopupStack.Count == 0));
             ((AccountDetailPageViewModel)Harness.Shown.BindingContext).SubmitClaimCommand.Execute();
 
             Assert.StartsWith("Medical care not covered by your plan|This HRA pays deductible and coinsurance", CloseNotice());
