@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms styles, triggers and resources: Style/Setter (BasedOn), Trigger, DataTrigger, MultiTrigger with Binding/PropertyCondition (setters applied and removed as conditions change), ResourceDictionary.
+// Stand-in for Xamarin.Forms styles, triggers and resources: Style/Setter (BasedOn), DataTrigger, MultiTrigger with BindingCondition (setters applied and removed as conditions change), ResourceDictionary.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -140,35 +140,6 @@ namespace Xamarin.Forms
         internal override bool IsMet(BindableObject target) => TypeConversion.AreEqual(Value, target.GetValue(_boundProperty));
     }
 
-    public sealed class PropertyCondition : Condition
-    {
-        readonly ConditionalWeakTable<BindableObject, System.ComponentModel.PropertyChangedEventHandler> _subscriptions =
-            new ConditionalWeakTable<BindableObject, System.ComponentModel.PropertyChangedEventHandler>();
-
-        public BindableProperty Property { get; set; }
-        public object Value { get; set; }
-
-        internal override void OnAttached(BindableObject target)
-        {
-            System.ComponentModel.PropertyChangedEventHandler handler = (s, e) =>
-            {
-                if (Property != null && e.PropertyName == Property.PropertyName)
-                    Changed(target);
-            };
-            _subscriptions.AddOrUpdate(target, handler);
-            target.PropertyChanged += handler;
-        }
-
-        internal override void OnDetached(BindableObject target)
-        {
-            if (_subscriptions.TryGetValue(target, out var handler))
-                target.PropertyChanged -= handler;
-            _subscriptions.Remove(target);
-        }
-
-        internal override bool IsMet(BindableObject target) => Property != null && TypeConversion.AreEqual(Value, target.GetValue(Property));
-    }
-
     public abstract class TriggerBase : BindableObject, IAttachedObject
     {
         sealed class State
@@ -228,24 +199,6 @@ namespace Xamarin.Forms
                     setter.Unapply(bindable, false, state);
             }
         }
-    }
-
-    [ContentProperty("Setters")]
-    public sealed class Trigger : TriggerBase
-    {
-        readonly PropertyCondition _condition = new PropertyCondition();
-
-        public Trigger(Type targetType) : base(targetType)
-        {
-        }
-
-        public BindableProperty Property { get => _condition.Property; set => _condition.Property = value; }
-        public object Value { get => _condition.Value; set => _condition.Value = value; }
-
-        public IList<Setter> Setters { get; } = new List<Setter>();
-
-        internal override IEnumerable<Condition> TriggerConditions => new[] { _condition };
-        internal override IList<Setter> TriggerSetters => Setters;
     }
 
     [ContentProperty("Setters")]

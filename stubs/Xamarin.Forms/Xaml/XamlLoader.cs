@@ -291,7 +291,7 @@ namespace Xamarin.Forms.Xaml
         void Populate(object obj, XElement e, XAttribute skipAttribute = null, XElement skipElement = null)
         {
             RegisterName(e, obj);
-            // Property before Value, so a Setter's or Trigger's Value converts to the property's type.
+            // Property before Value, so a Setter's Value converts to the property's type.
             foreach (var a in e.Attributes().OrderBy(a => a.Name.LocalName == "Property" ? 0 : 1))
             {
                 if (a == skipAttribute || a.IsNamespaceDeclaration || IsX(a.Name.Namespace))
@@ -549,7 +549,7 @@ namespace Xamarin.Forms.Xaml
                 if (property != null && property.CanWrite)
                 {
                     var propertyType = property.PropertyType;
-                    // Setter/Trigger/PropertyCondition Value takes the type of their Property.
+                    // A Setter's Value takes the type of its Property.
                     if (name == "Value" && FindProperty(type, "Property")?.GetValue(obj) is BindableProperty target)
                         propertyType = target.ReturnType;
                     property.SetValue(obj, Convert(value, propertyType, info, TargetTypeOrNull() ?? type, property));
