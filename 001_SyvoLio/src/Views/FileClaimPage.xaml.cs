@@ -1,9 +1,15 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using SyvoLio.Controls;
+using SyvoLio.Models;
+using SyvoLio.Resources;
+using SyvoLio.Utility;
+using SyvoLio.Utility.CustomControl;
 using SyvoLio.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
+using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views

@@ -1,8 +1,12 @@
 using System;
+using System.Net.Http;
 using SyvoLio.Interfaces;
 using SyvoLio.Utility;
 using SyvoLio.ViewModels;
+using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using Newtonsoft.Json;
+using Prism.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;

@@ -1,4 +1,7 @@
+using SyvoLio.Models;
+using SyvoLio.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
 {

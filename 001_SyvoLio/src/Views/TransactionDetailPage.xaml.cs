@@ -1,10 +1,22 @@
 using System;
 namespace SyvoLio.Views
 {
+    using Microsoft.AppCenter.Analytics;
     using Microsoft.AppCenter.Crashes;
     using SyvoLio.ViewModels;
+    using Newtonsoft.Json;
+    using Plugin.DeviceInfo;
+    using Plugin.Media;
+    using Plugin.Media.Abstractions;
+    using Rg.Plugins.Popup.Extensions;
     using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Linq;
+    using System.Net.Http;
+    using IdentityModel.OidcClient;
+    using Xamarin.Essentials;
     using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
     using Xamarin.Forms.PlatformConfiguration;
 
     public partial class TransactionDetailPage : ContentPage

@@ -1,5 +1,13 @@
+using SyvoLio.Views;
+using Rg.Plugins.Popup.Enums;
+using Rg.Plugins.Popup.Events;
+using System.Net.Http.Headers;
+using UserDialogs = Acr.UserDialogs.UserDialogs;
 
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views

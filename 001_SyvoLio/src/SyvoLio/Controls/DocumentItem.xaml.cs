@@ -1,3 +1,5 @@
+using SyvoLio.Utility;
+using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

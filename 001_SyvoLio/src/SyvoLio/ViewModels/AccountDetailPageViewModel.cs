@@ -1,9 +1,12 @@
+using SyvoLio.Interfaces;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
+using SyvoLio.Utility;
 using SyvoLio.Views;
 using Prism.AppModel;
 using Prism.Commands;
+using Prism.Common;
 using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
@@ -11,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using static SyvoLio.Utility.ExtensionUtility;
 
 namespace SyvoLio.ViewModels

@@ -1,9 +1,11 @@
+using SyvoLio.Interfaces;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
 using SyvoLio.Views;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Logging;
 using Prism.Navigation;

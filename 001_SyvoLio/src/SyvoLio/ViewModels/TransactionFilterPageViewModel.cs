@@ -9,10 +9,12 @@ using Prism.AppModel;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
+using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
 using SyvoLio.Utility;
 using SyvoLio.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace SyvoLio.ViewModels

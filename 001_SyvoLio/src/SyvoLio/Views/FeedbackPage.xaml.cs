@@ -1,6 +1,9 @@
 using SyvoLio.ViewModels;
+using Prism.AppModel;
+using Prism.Navigation;
 using Microsoft.AppCenter.Crashes;
 using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,8 @@
 using SyvoLio.Controls;
+using SyvoLio.Services;
+using SyvoLio.ViewModels;
+using Rg.Plugins.Popup.Extensions;
+using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace SyvoLio.Views

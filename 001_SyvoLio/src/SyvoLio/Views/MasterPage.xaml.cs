@@ -1,9 +1,15 @@
+using Plugin.Media;
+using Prism.Common;
 using Prism.Mvvm;
 using Xamarin.Forms;
+using Xamarin.Essentials;
 using SyvoLio.Interfaces;
+using SyvoLio.ViewModels;
 using SyvoLio.Resources;
+using SyvoLio.Views.Popup;
 using SyvoLio.Utility.CustomControl;
 using Xamarin.Forms.Xaml;
+using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Application = Xamarin.Forms.Application;
 
 namespace SyvoLio.Views

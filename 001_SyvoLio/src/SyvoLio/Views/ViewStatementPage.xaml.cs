@@ -1,4 +1,14 @@
+using SyvoLio.Models;
+using SyvoLio.Utility;
+using SyvoLio.Utility.CustomControl;
+using SyvoLio.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+using static SyvoLio.Utility.Helpers;
+using SyvoLio.Services;
+using Prism.Navigation;
 
 namespace SyvoLio.Views
 {

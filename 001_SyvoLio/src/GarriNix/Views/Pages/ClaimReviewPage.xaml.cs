@@ -4,9 +4,13 @@ using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.ViewModels;
 using Microsoft.AppCenter.Crashes;
+using Newtonsoft;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Application = Xamarin.Forms.Application;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
+using TabbedPage = Xamarin.Forms.TabbedPage;
 
 namespace SyvoLio.Views
 {

@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using SyvoLio.ViewModels;
 using Xamarin.Forms.Xaml;
 using SyvoLio.Services;
+using Plugin.Toast.Abstractions;
+using Plugin.FilePicker;
+using Plugin.FilePicker.Abstractions;
+using Xamarin.Essentials;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Controls;

@@ -16,6 +16,9 @@ using Xamarin.Forms;
 
 using SyvoLio.Resources;
 using SyvoLio.ViewModels;
+using IdentityModel.OidcClient.Results;
+using Newtonsoft.Json;
+using Plugin.Badge.Abstractions;
 using Prism.Services;
 using SyvoLio.Interfaces;
 using SyvoLio.Utility;

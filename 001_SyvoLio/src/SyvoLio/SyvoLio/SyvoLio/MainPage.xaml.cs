@@ -1,4 +1,6 @@
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SyvoLio
 {

@@ -1,3 +1,4 @@
+using SyvoLio.Interfaces;
 using Prism.Commands;
 using Prism.Logging;
 using Prism.Navigation;

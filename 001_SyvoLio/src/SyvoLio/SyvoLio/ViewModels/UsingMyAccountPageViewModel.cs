@@ -1,3 +1,4 @@
+using System;
 using Prism.Commands;
 using Prism.Logging;
 using Prism.Navigation;
@@ -6,7 +7,9 @@ using SyvoLio.Services;
 using SyvoLio.Utility;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using SyvoLio.Interfaces;
 using static SyvoLio.Utility.Constants;
+using Xamarin.Essentials;
 
 namespace SyvoLio.ViewModels
 {

@@ -15,12 +15,14 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
 using Prism.AppModel;
+using Prism.Common;
 using Prism.Logging;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using static SyvoLio.Utility.Constants;
 
 namespace SyvoLio.ViewModels
 {

@@ -1,10 +1,15 @@
+using System;
 using System.Collections.Generic;
 using Prism.Commands;
+using Prism.Logging;
 using Prism.Navigation;
 using Prism.Services;
 using SyvoLio.Services;
+using SyvoLio.Utility;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using SyvoLio.Interfaces;
+using SyvoLio.Resources;
 
 namespace SyvoLio.ViewModels
 {

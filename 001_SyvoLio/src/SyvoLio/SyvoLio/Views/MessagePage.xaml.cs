@@ -1,3 +1,4 @@
+using System;
 using SyvoLio.Models;
 using SyvoLio.ViewModels;
 using Xamarin.Forms;

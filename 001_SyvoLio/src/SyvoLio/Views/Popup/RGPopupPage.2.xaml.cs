@@ -1,5 +1,7 @@
+using System;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace SyvoLio.Views.Popup
 {

@@ -1,5 +1,7 @@
 using SyvoLio.Utility;
 using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms.PancakeView;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 
 namespace SyvoLio.Views.Popup

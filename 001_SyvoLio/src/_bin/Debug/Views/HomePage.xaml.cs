@@ -1,6 +1,8 @@
 using SyvoLio.Models;
 using SyvoLio.ViewModels;
+using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SyvoLio.Views
 {

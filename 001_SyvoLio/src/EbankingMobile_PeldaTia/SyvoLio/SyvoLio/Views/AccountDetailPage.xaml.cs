@@ -1,3 +1,6 @@
+using SyvoLio.Resources;
+using SyvoLio.ViewModels;
+using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;

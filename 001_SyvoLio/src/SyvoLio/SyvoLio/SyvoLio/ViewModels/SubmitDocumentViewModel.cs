@@ -10,6 +10,7 @@ using SyvoLio.Resources;
 using SyvoLio.Services;
 using SyvoLio.Views;
 using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Prism.Commands;
 using Prism.Navigation;
