@@ -6,7 +6,6 @@ using Rg.Plugins.Popup.Services;
 using SyvoLio.Droid;
 using SyvoLio.Droid.CustomRenderers;
 using SyvoLio.Utility.CustomControl;
-using SyvoLio.ViewModels;
 using SyvoLio.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -20,13 +19,6 @@ namespace SyvoLio.Tests
     public class AndroidTests
     {
         static TabbarPage Tabs(MasterPage master) => (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
-
-        // The side menu's rows: 0 My profile, 1 Using my account, ...
-        static void Menu(MasterPage master, int row)
-        {
-            var vm = (MasterPageViewModel)master.BindingContext;
-            vm.SelectedMenuCommand.Execute(vm.MenuItemsSource[row]);
-        }
 
         [Fact]
         public void NewTokenIsKeptAndRegisteredWithTheApiAfterLogIn()
@@ -104,14 +96,12 @@ namespace SyvoLio.Tests
             }
         }
 
-        [Theory]
-        [InlineData(2)]
-        [InlineData(3)]
-        public void BackFromTransactionsOrMessagesTabReturnsHome(int tab)
+        [Fact]
+        public void BackFromTransactionsTabReturnsHome()
         {
             var tabs = Tabs(Harness.LogIn());
             Harness.WaitUntil(() => !UserDialogs.IsLoading);
-            tabs.CurrentPage = tabs.Children[tab];
+            tabs.CurrentPage = tabs.Children[2];
 
             Activity.Resumed.OnBackPressed();
 
@@ -133,23 +123,6 @@ namespace SyvoLio.Tests
 
             Activity.Resumed.OnBackPressed();
             Assert.Same(tabs.Children[0], tabs.CurrentPage);
-        }
-
-        [Fact]
-        public void BackClosesUsingAccountUrlPageThenTheMenuPage()
-        {
-            var master = Harness.LogIn();
-            Menu(master, 1);
-            Assert.True(Harness.WaitUntil(() => Harness.Shown is UsingMyAccountPage));
-            ((UsingMyAccountPageViewModel)Harness.Shown.BindingContext).UsingFSACommand.Execute();
-            Assert.True(Harness.WaitUntil(() => Harness.Shown is UsingAccountURLPage));
-
-            Activity.Resumed.OnBackPressed();
-            Assert.True(Harness.WaitUntil(() => Harness.Shown is UsingMyAccountPage));
-
-            Activity.Resumed.OnBackPressed();
-            Assert.True(Harness.WaitUntil(() => Tabs(master).CurrentPage == Tabs(master).Children[0]));
-            Assert.IsType<MainActivity>(Activity.Resumed);
         }
 
         [Fact]

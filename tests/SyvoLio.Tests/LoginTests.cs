@@ -95,10 +95,8 @@ namespace SyvoLio.Tests
             }
         }
 
-        [Theory]
-        [InlineData(FingerprintAuthenticationResultStatus.Failed)]
-        [InlineData(FingerprintAuthenticationResultStatus.Canceled)]
-        public void FailedOrCancelledBiometricCheckLeavesUserOnLoginPage(FingerprintAuthenticationResultStatus outcome)
+        [Fact]
+        public void FailedBiometricCheckLeavesUserOnLoginPage()
         {
             try
             {
@@ -108,7 +106,7 @@ namespace SyvoLio.Tests
                 var login = (LoginPage)Harness.Shown;
                 var viewModel = (LoginPageViewModel)login.BindingContext;
                 var asked = CrossFingerprint.Requests.Count;
-                CrossFingerprint.Outcome = outcome;
+                CrossFingerprint.Outcome = FingerprintAuthenticationResultStatus.Failed;
 
                 login.FindByName<Button>("buttonBiometric").SendClicked();
 

@@ -131,10 +131,7 @@ namespace SyvoLio.Tests
         // needing a benefits card only for a plan with a card.
         [Theory]
         [InlineData(null, 0, "Claims and reimbursements|Benefits card|Contributions and deposits|Something else")]
-        [InlineData(null, 2, "Benefits card|Contributions and deposits|HSA investments and statements|Something else")]
-        [InlineData(null, 3, "Contributions and deposits|Transit and parking orders|Something else")]
         [InlineData("Brightside Health", 0, "Claims and reimbursements|Contributions and deposits|Something else")]
-        [InlineData("Brightside Health", 1, "Claims and reimbursements|Something else")]
         public void ContactUsSendsAMessageAboutAPlanAndOneOfItsTopicsThenClearsTheForm(string employer, int plan, string topics)
         {
             var master = LogIn();

@@ -10,10 +10,10 @@ namespace SyvoLio.Tests
 {
     public class MessageTests
     {
-        // Logs in as jordan (E10001: M-1001 and M-1002 new, five read) and opens the Messages tab; returns once its list shows.
-        static (TabbarPage tabbar, TabbarPageViewModel vm, ListView list) OpenMessages()
+        // Logs in (jordan, E10001: M-1001 and M-1002 new, five read) and opens the Messages tab; returns once its list shows.
+        static (TabbarPage tabbar, TabbarPageViewModel vm, ListView list) OpenMessages(string user = "jordan", string password = "Jordan#2026", int count = 7)
         {
-            var master = Harness.LogIn();
+            var master = Harness.LogIn(user, password);
             var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
             var vm = (TabbarPageViewModel)tabbar.BindingContext;
             Assert.True(Harness.WaitUntil(() => vm.MessageBadgeCount != null && !ExtensionUtility.FromMessageDetail, 30));
@@ -21,7 +21,7 @@ namespace SyvoLio.Tests
             tabbar.CurrentPage = tabbar.Children[3];
             var page = (MessagePage)((ContentPage)Harness.Shown).Content;
             var list = page.FindByName<ListView>("messagesList");
-            Assert.True(Harness.WaitUntil(() => list.TemplatedItems.Count == 7, 30));
+            Assert.True(Harness.WaitUntil(() => vm.MessageItemsSource != null && list.TemplatedItems.Count == count, 30));
             return (tabbar, vm, list);
         }
 
@@ -103,15 +103,12 @@ namespace SyvoLio.Tests
         [Fact]
         public void ListWithoutMessagesShowsItsEmptyMessage()
         {
-            var (tabbar, vm, list) = OpenMessages();
+            // riley (E40004) has no messages.
+            var (tabbar, vm, list) = OpenMessages("riley", "Riley#2026", 0);
             var empty = (Label)((Grid)((MessagePage)((ContentPage)Harness.Shown).Content).Content).Children[1];
-            Assert.False(empty.IsVisible);
 
-            // An employee id the server has no messages for.
-            vm.GetMessageList("E99999").Wait();
-
+            Assert.True(Harness.WaitUntil(() => empty.IsVisible));
             Assert.Empty(list.TemplatedItems);
-            Assert.True(empty.IsVisible);
         }
 
         [Theory]
