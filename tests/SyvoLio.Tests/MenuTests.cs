@@ -242,9 +242,10 @@ namespace SyvoLio.Tests
         }
 
         [Theory]
-        [InlineData("jordan", "Jordan#2026", true)]
-        [InlineData("casey", "Casey#2026", false)]
-        public void ViewHsaStatementsIsInTheMenuOnlyForHsaPlansAndGoesBackToTheTab(string user, string password, bool shown)
+        [InlineData("jordan", "Jordan#2026", true, false)]
+        [InlineData("jordan", "Jordan#2026", true, true)]
+        [InlineData("casey", "Casey#2026", false, false)]
+        public void ViewHsaStatementsIsInTheMenuOnlyForHsaPlansAndGoesBackToTheTab(string user, string password, bool shown, bool androidBack)
         {
             var master = LogIn(user, password);
             // The menu takes the home answer that comes while it is the main page: the tabs load again when a menu page closes.
@@ -258,7 +259,10 @@ namespace SyvoLio.Tests
             {
                 var page = Open(master, "View HSA Statements");
                 Assert.Equal(5, page.FindByName<ListView>("statementList").TemplatedItems.Count);
-                Press(page);
+                if (androidBack)
+                    Activity.Resumed.OnBackPressed();
+                else
+                    Press(page);
                 AssertBackAtTab(master);
             }
         }

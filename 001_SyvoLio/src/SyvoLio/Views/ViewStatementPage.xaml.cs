@@ -18,5 +18,17 @@ namespace SyvoLio.Views
         {
             InitializeComponent();
         }
+
+        protected override void OnAppearing()
+        {
+            ExtensionUtility.isMasterPageOpened = true;
+            base.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            ExtensionUtility.isMasterPageOpened = false;
+            base.OnDisappearing();
+        }
     }
 }
