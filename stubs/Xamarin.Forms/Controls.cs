@@ -134,8 +134,11 @@ namespace Xamarin.Forms
         {
             if (!IsEnabled)
                 return;
-            CurrentCommand?.Execute(CurrentParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
+            Device.UserInput(() =>
+            {
+                CurrentCommand?.Execute(CurrentParameter);
+                Clicked?.Invoke(this, EventArgs.Empty);
+            });
         }
     }
 
@@ -368,8 +371,11 @@ namespace Xamarin.Forms
 
         void OnSelectedIndexChanged()
         {
-            UpdateSelectedItem();
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+            Device.UserInput(() =>
+            {
+                UpdateSelectedItem();
+                SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         void UpdateSelectedItem()

@@ -393,9 +393,12 @@ namespace Xamarin.Forms
         {
             var command = Command;
             var parameter = CommandParameter;
-            if (command != null && command.CanExecute(parameter))
-                command.Execute(parameter);
-            Tapped?.Invoke(sender, new TappedEventArgs(parameter));
+            Device.UserInput(() =>
+            {
+                if (command != null && command.CanExecute(parameter))
+                    command.Execute(parameter);
+                Tapped?.Invoke(sender, new TappedEventArgs(parameter));
+            });
         }
     }
 

@@ -253,9 +253,12 @@ namespace Xamarin.Forms
             var cell = _tracker.Items[index];
             if (cell != null && !cell.IsEnabled)
                 return;
-            SetValueFromRenderer(SelectedItemProperty, item);
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
-            cell?.SendTapped();
+            Device.UserInput(() =>
+            {
+                SetValueFromRenderer(SelectedItemProperty, item);
+                ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
+                cell?.SendTapped();
+            });
         }
 
         public void BeginRefresh() => SetValueFromRenderer(IsRefreshingProperty, true);

@@ -427,10 +427,13 @@ namespace Xamarin.Forms
                 var old = _currentPage;
                 OnPropertyChanging();
                 _currentPage = value;
-                OnPropertyChanged();
-                SelectedItem = value;
-                Shown(old, value);
-                OnCurrentPageChanged();
+                Device.UserInput(() =>
+                {
+                    OnPropertyChanged(nameof(CurrentPage));
+                    SelectedItem = value;
+                    Shown(old, value);
+                    OnCurrentPageChanged();
+                });
             }
         }
 

@@ -184,13 +184,14 @@ namespace Xamarin.Forms
         public static string RuntimePlatform => Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
 
-        // No main thread here: what is posted runs at once, unless the platform is busy with main-thread work (MainThreadWork),
-        // in which case it runs once that work is done, as a device's message queue would run it.
+        // No main thread here: what is posted runs at once, unless the platform is busy with main-thread work (MainThreadWork)
+        // or dispatching a user's input (UserInput), in which case it runs once that is done, as a device's message queue would run it.
         static readonly AsyncLocal<List<Action>> s_posted = new AsyncLocal<List<Action>>();
+        [ThreadStatic] static List<Action> t_input;
 
         public static void BeginInvokeOnMainThread(Action action)
         {
-            var posted = s_posted.Value;
+            var posted = s_posted.Value ?? t_input;
             if (posted == null)
                 action();
             else
@@ -215,6 +216,28 @@ namespace Xamarin.Forms
             finally
             {
                 s_posted.Value = null;
+                for (var i = 0; i < posted.Count; i++)
+                    posted[i]();
+            }
+        }
+
+        // Dispatches a user's input (a tap, a click, a tab or picker change, the back button) to its handler, then runs what
+        // the handler posted once it has returned (an async handler returns at its first wait).
+        public static void UserInput(Action handler)
+        {
+            if (t_input != null || s_posted.Value != null)
+            {
+                handler();
+                return;
+            }
+            var posted = t_input = new List<Action>();
+            try
+            {
+                handler();
+            }
+            finally
+            {
+                t_input = null;
                 for (var i = 0; i < posted.Count; i++)
                     posted[i]();
             }

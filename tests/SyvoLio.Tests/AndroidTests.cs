@@ -103,7 +103,7 @@ namespace SyvoLio.Tests
             Harness.WaitUntil(() => !UserDialogs.IsLoading);
             tabs.CurrentPage = tabs.Children[2];
 
-            Activity.Resumed.OnBackPressed();
+            AndroidLauncher.Launcher.PressBack();
 
             Assert.Same(tabs.Children[0], tabs.CurrentPage);
             Assert.IsType<MainActivity>(Activity.Resumed);
@@ -117,11 +117,11 @@ namespace SyvoLio.Tests
             tabs.CurrentPage = tabs.Children[1];
             Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
 
-            Activity.Resumed.OnBackPressed();
+            AndroidLauncher.Launcher.PressBack();
             Assert.True(Harness.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0));
             Assert.Same(tabs.Children[1], tabs.CurrentPage);
 
-            Activity.Resumed.OnBackPressed();
+            AndroidLauncher.Launcher.PressBack();
             Assert.Same(tabs.Children[0], tabs.CurrentPage);
         }
 
@@ -130,7 +130,7 @@ namespace SyvoLio.Tests
         {
             Harness.LogIn();
 
-            Activity.Resumed.OnBackPressed();
+            AndroidLauncher.Launcher.PressBack();
 
             Assert.Null(Activity.Resumed);
         }

@@ -82,9 +82,9 @@ namespace SyvoLio.Tests
 
         [Theory]
         [InlineData("jordan", "Jordan#2026", "1200 Harbor Street|Apt 4B|Portland, OR 97201-1234", "Email|jordan.rivera@example.com|Mobile Phone|(503) 555-0142",
-            "Home|(503) 555-0199|Work Phone|(503) 555-0100, Ext 215")]
-        [InlineData("casey", "Casey#2026", "88 Elm Avenue|Columbus, OH 43004", "Email|casey.morgan@example.com|Mobile Phone|(614) 555-0177", "")]
-        public void MyProfileShowsAddressEmailAndFormattedPhonesAndCloseGoesBackToTheTab(string user, string password, string address, string emailMobile, string phones)
+            "Home|(503) 555-0199|Work Phone|(503) 555-0100, Ext 215", 7)]
+        [InlineData("casey", "Casey#2026", "88 Elm Avenue|Columbus, OH 43004", "Email|casey.morgan@example.com|Mobile Phone|(614) 555-0177", "", 1)]
+        public void MyProfileShowsAddressEmailAndFormattedPhonesAndCloseGoesBackToTheTab(string user, string password, string address, string emailMobile, string phones, int messages)
         {
             var master = LogIn(user, password);
 
@@ -95,6 +95,13 @@ namespace SyvoLio.Tests
             Assert.Equal(address, Texts(All(page).OfType<StackLayout>().First(s => BindableLayout.GetItemsSource(s) is IEnumerable<string>)));
             Press(page);
             AssertBackAtTab(master);
+
+            // The tabs built anew load, then list the messages on the first visit to Messages.
+            var tabbar = (TabbarPage)((NavigationPage)master.Detail).CurrentPage;
+            Assert.True(Harness.WaitUntil(() => ((TabbarPageViewModel)tabbar.BindingContext).HomeItemsSource?.Count > 0 && !Acr.UserDialogs.UserDialogs.IsLoading));
+            tabbar.CurrentPage = tabbar.Children[3];
+            var list = ((MessagePage)((ContentPage)Harness.Shown).Content).FindByName<ListView>("messagesList");
+            Assert.True(Harness.WaitUntil(() => list.TemplatedItems.Count == messages), $"{list.TemplatedItems.Count} messages");
         }
 
         [Theory]
@@ -116,7 +123,7 @@ namespace SyvoLio.Tests
             void Back(Page shown)
             {
                 if (androidBack)
-                    Activity.Resumed.OnBackPressed();
+                    AndroidLauncher.Launcher.PressBack();
                 else
                     Press(shown);
             }
@@ -231,7 +238,7 @@ namespace SyvoLio.Tests
                     Assert.Equal("Please configure the notification settings of your device.", Plugin.Toast.CrossToastPopUp.Shown.Last().Message);
                 Assert.False(Application.Current.Properties.ContainsKey("Is_Biometric_On"));
 
-                Activity.Resumed.OnBackPressed();
+                AndroidLauncher.Launcher.PressBack();
                 AssertBackAtTab(master);
             }
             finally
@@ -260,7 +267,7 @@ namespace SyvoLio.Tests
                 var page = Open(master, "View HSA Statements");
                 Assert.Equal(5, page.FindByName<ListView>("statementList").TemplatedItems.Count);
                 if (androidBack)
-                    Activity.Resumed.OnBackPressed();
+                    AndroidLauncher.Launcher.PressBack();
                 else
                     Press(page);
                 AssertBackAtTab(master);

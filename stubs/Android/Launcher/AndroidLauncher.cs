@@ -74,6 +74,9 @@ namespace AndroidLauncher
             }
         }
 
+        /// <summary>Presses the back button: the activity in front handles it as a user's input.</summary>
+        public static void PressBack() => Device.UserInput(() => Activity.Resumed?.OnBackPressed());
+
         static string Describe() => string.Join(" > ", PageChain().Select(p => p.GetType().Name));
 
         /// <summary>Usage: AndroidLauncher [seconds]. Runs for that long, or until standard input closes; a line "back"
@@ -90,7 +93,7 @@ namespace AndroidLauncher
             else
                 for (string line; (line = Console.ReadLine()) != null;)
                 {
-                    if (line.Trim() == "back") Activity.Resumed?.OnBackPressed();
+                    if (line.Trim() == "back") PressBack();
                     Thread.Sleep(200);
                     Console.WriteLine(Activity.Resumed == null ? "App closed" : $"Shown page: {ShownPage()?.GetType().FullName}");
                 }
