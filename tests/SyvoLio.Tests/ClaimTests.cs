@@ -80,11 +80,12 @@ namespace SyvoLio.Tests
         static List<string> Attachments(FileClaimPage form) => form.FindByName<CollectionView>("attachmentCollectionView").TemplatedItems
             .Select(a => a.FindByName<Label>("lblFileName").Text).ToList();
 
+        // Types the text into the box a character at a time, after what it shows.
         static void Type(Entry entry, string text)
         {
             entry.Focus();
-            entry.Text = "";
-            entry.Text = text;
+            foreach (var character in text)
+                entry.Text += character;
         }
 
         // Fills a valid claim (first plan, Dental, Pay me, $12.50, the first provider matching "lake", today, a PDF receipt), but `field` gets `value`.
@@ -286,7 +287,11 @@ namespace SyvoLio.Tests
         public void ClaimIsReviewedSubmittedWithItsReceiptAndListedInTransactions()
         {
             var (tabs, form, _, _) = OpenForm();
+            Assert.Equal("", form.FindByName<Entry>("amountEntry").Text);
+            Next(form);
+            Assert.True(Harness.WaitUntil(() => Messages(form) == "plan|expense|amount|coverage=This plan does not accept claims.|provider|attachment=Please add at least one attachment."), Messages(form));
             Fill(form);
+            Assert.Equal("$12.50", form.FindByName<Entry>("amountEntry").Text);
             var claims = Posted("claims").Count;
 
             var review = ReviewAndSubmit(form);

@@ -60,7 +60,7 @@ namespace SyvoLio.Views
 
         private void Amount_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.OldTextValue == null || e.OldTextValue.Length == 0)
+            if ((e.OldTextValue == null || e.OldTextValue.Length == 0) && !string.IsNullOrEmpty(e.NewTextValue))
             {
                 amountEntry.Text = "$" + e.NewTextValue;
             }
