@@ -270,7 +270,14 @@ namespace SyvoLio.Tests
             var popup = Popup(() => review.SubmitClaimCommand.Execute());
             Assert.Equal("Submit Documentation", popup.Title);
             Close(popup);
-            Assert.True(Harness.WaitUntil(() => !(Nav.CurrentPage is ClaimReviewPage)));
+            Assert.True(Harness.WaitUntil(() => Nav.CurrentPage == tabbar && tabbar.CurrentPage == tabbar.Children[0]), $"{Nav.CurrentPage}");
+            Assert.Single(Nav.Navigation.NavigationStack);
+
+            // The next visit to Transactions reads the list again: the row waits for review and the badge counts one less.
+            var badge = int.Parse(TabBadge.GetBadgeText(tabbar.Children[2]));
+            tabbar.CurrentPage = tabbar.Children[2];
+            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource.Single(t => t.rawRequestId == swipe.rawRequestId).status == "Pending"));
+            Assert.Equal((badge - 1).ToString(), TabBadge.GetBadgeText(tabbar.Children[2]));
 
             using var http = new HttpClient();
             var state = JsonNode.Parse(http.GetStringAsync(Harness.ServerAddress + "/stub/state").Result);

@@ -76,5 +76,6 @@ namespace Prism.Navigation
         Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);
         Task<INavigationResult> GoBackAsync();
         Task<INavigationResult> GoBackAsync(INavigationParameters parameters);
+        Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null);
     }
 }

@@ -90,6 +90,28 @@ namespace Prism.Navigation
             }
         }
 
+        // Pops this service's NavigationPage down to its root page.
+        public async Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null)
+        {
+            try
+            {
+                var page = Page ?? Application.Current.MainPage;
+                var navigationPage = page as NavigationPage ?? (NavigationPage)page.Parent;
+                var popped = navigationPage.Navigation.NavigationStack.Skip(1).Reverse().ToList();
+                await navigationPage.PopToRootAsync();
+
+                var segmentParameters = SegmentParameters(null, parameters, NavigationMode.Back);
+                Call<INavigationAware>(Targets(popped.FirstOrDefault(), true), a => a.OnNavigatedFrom(segmentParameters));
+                Call<INavigationAware>(Targets(navigationPage.RootPage, true), a => a.OnNavigatedTo(segmentParameters));
+                popped.ForEach(p => Call<IDestructible>(Targets(p, true, all: true), d => d.Destroy()));
+                return new NavigationResult { Success = true };
+            }
+            catch (Exception ex)
+            {
+                return Failed(ex);
+            }
+        }
+
         // The page a view stands on: the view itself when it is a page, else its nearest page ancestor (or null).
         internal static Page PageOf(Element element)
         {

@@ -331,7 +331,7 @@ namespace SyvoLio.ViewModels
         {
             try
             {
-                await navigationService.GoBackAsync();
+                await navigationService.GoBackToRootAsync();
                 var mainPage = Application.Current.MainPage;
                 if (mainPage is MasterPage masterpage && masterpage.Detail is NavigationPage page && page.CurrentPage is TabbarPage tabbarPage)
                 {
