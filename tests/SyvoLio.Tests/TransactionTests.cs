@@ -276,8 +276,8 @@ namespace SyvoLio.Tests
             // The next visit to Transactions reads the list again: the row waits for review and the badge counts one less.
             var badge = int.Parse(TabBadge.GetBadgeText(tabbar.Children[2]));
             tabbar.CurrentPage = tabbar.Children[2];
-            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource.Single(t => t.rawRequestId == swipe.rawRequestId).status == "Pending"));
-            Assert.Equal((badge - 1).ToString(), TabBadge.GetBadgeText(tabbar.Children[2]));
+            Assert.True(Harness.WaitUntil(() => vm.TransactionItemsSource.Single(t => t.rawRequestId == swipe.rawRequestId).status == "Pending"
+                && TabBadge.GetBadgeText(tabbar.Children[2]) == (badge - 1).ToString()), TabBadge.GetBadgeText(tabbar.Children[2]));
 
             using var http = new HttpClient();
             var state = JsonNode.Parse(http.GetStringAsync(Harness.ServerAddress + "/stub/state").Result);
