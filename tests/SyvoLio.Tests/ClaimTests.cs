@@ -284,6 +284,17 @@ namespace SyvoLio.Tests
         }
 
         [Fact]
+        public void ResizeThatNeverGetsUnderTheLimitKeepsItsSmallestScale()
+        {
+            var photo = System.IO.File.ReadAllBytes(Picture("noise.jpg", 300));
+
+            var kept = new SyvoLio.Droid.PlatformServices.ImageResizer().ResizeImage(photo, 1000);
+
+            using var bitmap = SKBitmap.Decode(kept);
+            Assert.InRange(bitmap.Width, 1, 300 / 3);
+        }
+
+        [Fact]
         public void ClaimIsReviewedSubmittedWithItsReceiptAndListedInTransactions()
         {
             var (tabs, form, _, _) = OpenForm();

@@ -30,10 +30,19 @@ namespace SyvoLio.Droid
         {
             base.OnNewToken(p0);
 
-            var result = await FirebaseInstanceId.Instance.GetInstanceId().AsAsync<IInstanceIdResult>();
-            string refreshedToken = result.Token;
-            Log.Debug(TAG, "Refreshed token: " + refreshedToken);
-            await SecureStorage.SetAsync("FCMToken", refreshedToken);
+            try
+            {
+                var result = await FirebaseInstanceId.Instance.GetInstanceId().AsAsync<IInstanceIdResult>();
+                string refreshedToken = result.Token;
+                Log.Debug(TAG, "Refreshed token: " + refreshedToken);
+                await SecureStorage.SetAsync("FCMToken", refreshedToken);
+            }
+            catch (Exception exception)
+            {
+                System.Console.WriteLine(exception.StackTrace);
+                Crashes.TrackError(exception);
+                Crashes.TrackError(exception.InnerException);
+            }
         }
 
 

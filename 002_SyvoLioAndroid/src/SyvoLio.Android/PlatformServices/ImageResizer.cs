@@ -28,7 +28,7 @@ namespace SyvoLio.Droid.PlatformServices
                 resizeFactor -= 0.05f;
                 resizedImageData = this.ResizeImage(imageData, (float)resizeFactor);
             }
-            while (resizedImageData.Length >= maxSize);
+            while (resizedImageData.Length >= maxSize && resizeFactor > 0.1f);
             return resizedImageData;
         }
 
@@ -51,6 +51,8 @@ namespace SyvoLio.Droid.PlatformServices
             }
 
             Bitmap resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int)targetWidth, (int)targetHeight, false);
+            if (resizedImage != originalImage)
+                originalImage.Recycle();
             using (MemoryStream ms = new MemoryStream())
             {
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 80, ms);
@@ -62,11 +64,15 @@ namespace SyvoLio.Droid.PlatformServices
         public static byte[] ResizeImageAndroid(byte[] imageData, float width,
             float height)
         {
-            Bitmap resizedImage = Bitmap.CreateScaledBitmap(BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length), (int)width, (int)height, false);
+            Bitmap originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
+            Bitmap resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int)width, (int)height, false);
+            if (resizedImage != originalImage)
+                originalImage.Recycle();
 
             using (MemoryStream ms = new MemoryStream())
             {
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+                resizedImage.Recycle();
 
                 // Return a byte array of memory stream data
                 return ms.ToArray();
