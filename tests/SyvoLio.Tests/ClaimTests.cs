@@ -305,7 +305,19 @@ namespace SyvoLio.Tests
             Assert.Equal("$12.50", form.FindByName<Entry>("amountEntry").Text);
             var claims = Posted("claims").Count;
 
-            var review = ReviewAndSubmit(form);
+            // on a phone set to write dates with dashes, the coverage check still sends MM/dd/yyyy
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = (System.Globalization.CultureInfo)culture.Clone();
+            System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator = "-";
+            List<string> review;
+            try
+            {
+                review = ReviewAndSubmit(form);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Subset(review.ToHashSet(), new HashSet<string> { "Review your claim details", "Health Care FSA 2026", "Dental", "Lakeside Pharmacy", "$12.50", "Pay me",
                 DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) });

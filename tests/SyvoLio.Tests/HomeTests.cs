@@ -123,7 +123,7 @@ namespace SyvoLio.Tests
 
         [Theory]
         [InlineData("jordan", "Health Care FSA 2026", "standard_fsa", "Annual Contribution=$2,850.00|Employer Contribution=$500.00|Rollover Amount=$120.00|Amount Paid=$1,615.44|Pending Payment=$0.00|Available Balance=$1,234.56|=|Deposits to Date=$2,612.50")]
-        [InlineData("jordan", "Dependent Care FSA 2026", "dependent_fsa", "Annual Contribution=$5,000.00|=|Deposits to Date=$4,583.33|Amount Paid=$2,483.33|Pending Payment=$150.00|Available Balance=$2,100.00|=")]
+        [InlineData("jordan", "Dependent Care FSA 2026", "dependent_fsa", "Annual Contribution=$5,000.00|=|Deposits to Date=$4,583.33|Amount Paid=$2,483.33|Pending Payment=$150.00|Available Balance=$2,100.00")]
         [InlineData("jordan", "Transit Account", "Transit_Account", "Next Pre-Tax Contribution=$150.00|Next Employer Contribution=$50.00|Next Post-Tax Contribution=$0.00|Total Contribution=$200.00|Recurring Contribution=Yes")]
         [InlineData("casey", "Perpetual HRA", "perpetual_hra", "Annual Benefit=$1,000.00|=|Rollover Amount=$2,250.00|Amount Paid=$500.00|Pending Payment=$0.00|Available Balance=$2,750.00|=")]
         public void AccountDetailShowsTheFiguresOfEachPlanType(string user, string planName, string image, string rows)

@@ -64,6 +64,11 @@ namespace SyvoLio.Tests
             Assert.Equal(new[] { "RemoveAllCookie", "RemoveSessionCookie", "Flush" }, Android.Webkit.CookieManager.Instance.Calls);
             Assert.EndsWith("/idp/connect/endsession", WebAuthenticator.Requests.Last().AbsolutePath);
             Assert.Equal(HttpStatusCode.Unauthorized, UserInfo(accessToken));
+
+            // Register Your Account opens over the menu page: the app still counts as logged out
+            Tap(Descendants(Harness.Shown).OfType<Label>().Single(l => l.Text == "Register Your Account").Parent);
+            Assert.True(Harness.WaitUntil(() => master.Navigation.ModalStack.LastOrDefault() is UsingAccountURLPage));
+            Assert.Equal((true, false), (Application.Current.Properties.ContainsKey("Is_App_LoggedOut"), Application.Current.Properties.ContainsKey("Is_App_LoggedIn")));
         }
 
         [Fact]

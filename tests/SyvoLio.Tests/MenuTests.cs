@@ -104,6 +104,28 @@ namespace SyvoLio.Tests
             Assert.True(Harness.WaitUntil(() => list.TemplatedItems.Count == messages), $"{list.TemplatedItems.Count} messages");
         }
 
+        [Fact]
+        public void MyProfileWhileTheServerCannotBeReachedHidesTheLoading()
+        {
+            var master = LogIn();
+            var address = Constants.API_BASE_ADDRESS;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            Constants.API_BASE_ADDRESS = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            try
+            {
+                var page = Open(master, "My Profile");
+
+                Assert.True(Harness.WaitUntil(() => !Acr.UserDialogs.UserDialogs.IsLoading));
+                Assert.Equal("", Texts(page.FindByName<StackLayout>("sl_Card1")));
+            }
+            finally
+            {
+                Constants.API_BASE_ADDRESS = address;
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -132,6 +154,10 @@ namespace SyvoLio.Tests
             Assert.Same(page, Harness.Shown);
             Back(page);
             AssertBackAtTab(master);
+
+            // the menu page showed again after the address page: the session time-out still logs out
+            App.LogOutUser();
+            Assert.True(Harness.WaitUntil(() => Harness.Shown is LoginPage, 30));
         }
 
         // Sends a message about the chosen plan and topic: only the topics valid for the plan's type are offered, and those
@@ -180,8 +206,11 @@ namespace SyvoLio.Tests
             Assert.All(refusals.Split('|'), name => Assert.True(page.FindByName<Label>(name).IsVisible, name));
             if (account != null)
                 (account.SelectedIndex, page.FindByName<Picker>("typePicker").SelectedIndex) = (0, 0);
-            message.Text = new string('x', 1001);
-            Assert.Equal((1000, "0 characters remaining", dialogs), (message.Text.Length, Remaining(page), Page.Dialogs.Count));
+            // a long paste is cut to 1000 characters at once, not one character per change
+            var changes = 0;
+            message.TextChanged += (s, e) => changes++;
+            message.Text = new string('x', 5000);
+            Assert.Equal((1000, "0 characters remaining", dialogs, 2), (message.Text.Length, Remaining(page), Page.Dialogs.Count, changes));
 
             message.Text = "   ";
             Tap(submit);

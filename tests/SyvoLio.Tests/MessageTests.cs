@@ -128,14 +128,14 @@ namespace SyvoLio.Tests
         }
 
         [Theory]
-        [InlineData(1, "Today ")]
-        [InlineData(30, "Yesterday ")]
-        [InlineData(50, null)]
-        public void ListDateShowsTodayYesterdayOrTheDate(int hoursAgo, string prefix)
+        [InlineData(0, "Today ")]
+        [InlineData(1, "Yesterday ")]
+        [InlineData(2, null)]
+        public void ListDateShowsTodayYesterdayOrTheDate(int daysAgo, string prefix)
         {
             Harness.Start();
             var vm = (ViewModelBase)Harness.Shown.BindingContext;
-            var sent = DateTime.UtcNow.AddHours(-hoursAgo);
+            var sent = DateTime.Today.AddDays(-daysAgo).AddHours(12).ToUniversalTime();
 
             var shown = vm.ConvertDateFormat(sent);
 

@@ -281,6 +281,7 @@ namespace SyvoLio.Views
             }
             catch (Exception ex)
             {
+                Crashes.TrackError(ex);
             }
         }
         private Task RemoveAttachment(AttachmentData attachment)

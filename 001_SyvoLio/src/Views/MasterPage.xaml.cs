@@ -37,7 +37,7 @@ namespace SyvoLio.Views
 
                 var selectedEmployerindex = viewmodel.ChangeCompanyList.IndexOf(ExtensionUtility.selectedEmployer.employerName);
 
-                if (companyPicker.SelectedIndex == -1 || companyPicker.SelectedIndex != selectedEmployerindex )
+                if (companyPicker.SelectedIndex == -1 || companyPicker.SelectedIndex != (selectedEmployerindex >= 0 ? selectedEmployerindex : 0))
                 {
                     isPickerChangedByApp = true;
                     companyPicker.SelectedIndex = selectedEmployerindex >= 0 ? selectedEmployerindex : 0;

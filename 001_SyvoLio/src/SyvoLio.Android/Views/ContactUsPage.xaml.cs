@@ -16,7 +16,7 @@ namespace SyvoLio.Views
             if (!string.IsNullOrEmpty(editor.Text))
             {
                 if (editor.Text.Length > 1000)
-                    msgeditor.Text = editor.Text.Remove((editor.Text.Length - 1));
+                    msgeditor.Text = editor.Text.Remove(1000);
                 else
                 {
                     lblMsg.IsVisible = false;

@@ -15,10 +15,14 @@ namespace SyvoLio.Resources
         public static string GetMessagesList_API_crash = "GetMessagesList API crash: ";
         public static string GetMessageDetail_API_Call = "GetMessageDetail API call";
         public static string GetMessageDetail_API_crash = "GetMessageDetail API crash: ";
+        public static string GetProfileDetails_API_Call = "GetProfileDetails API call";
+        public static string GetProfileDetails_API_crash = "GetProfileDetails API crash: ";
         public static string GetSubmitClaim_API_Call = "GetSubmitClaim API call: ";
+        public static string GetSubmitClaim_API_Crash = "GetSubmitClaim API crash: ";
         public static string PostSubmitClaim_API_Call = "PostSubmitClaim API call";
         public static string PostSubmitClaim_API_Crash = "PostSubmitClaim API crash: ";
         public static string PostUploadDocument_API_Call = "PostUploadDocument API call";
+        public static string PostUploadDocument_API_Crash = "PostUploadDocument API crash: ";
         public static string PostPushNotificationRegistration_API_Call = "PostPushNotificationRegistration API call";
         public static string PostPushNotificationRegistration_API_Crash = "PostPushNotificationRegistration API crash: ";
         public static string GetLogin_OIDC = "Login OIDC crash: ";

@@ -236,7 +236,7 @@ namespace SyvoLio.ViewModels
                             AccountDetails.Add(AppResources.Amount_Paid, PlanDetails.planDetails.amountPaid);
                             AccountDetails.Add(AppResources.Pending_Payment, PlanDetails.planDetails.pendingPayments);
                             AccountDetails.Add(AppResources.Available_Balance, PlanDetails.balance);
-                            if(SelectedPlanType != HomePlanType.DCFSA || SelectedPlanType != HomePlanType.IND)
+                            if(SelectedPlanType != HomePlanType.DCFSA && SelectedPlanType != HomePlanType.IND)
                             {
                                 AccountDetails.Add("  ", " ");
                                 if (!AccountDetails.ContainsKey(AppResources.Deposits_Date))
@@ -307,10 +307,12 @@ namespace SyvoLio.ViewModels
 
         private void MaskAccountNumber(string accountNumber)
         {
-            if (accountNumber.Length > 4)
+            if (accountNumber?.Length > 4)
             {
                 AccountNumber = "".PadLeft(accountNumber.Length - 4, 'X') + accountNumber.Substring(accountNumber.Length - 4);
             }
+            else
+                AccountNumber = accountNumber;
         }
 
         public void OnAppearing()

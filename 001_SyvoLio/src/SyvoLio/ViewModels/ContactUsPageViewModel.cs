@@ -68,7 +68,7 @@ namespace SyvoLio.ViewModels
             IPageDialogService pageDialogService) : base(navigationService, restService, pageDialogService, userDialogs)
         {
             this.userDialogs = userDialogs;
-            Task.Run(async () => { await GetDetailsMethod(); });
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => { await GetDetailsMethod(); });
         }
         public async Task GetDetailsMethod()
         {
@@ -113,6 +113,7 @@ namespace SyvoLio.ViewModels
                 Console.WriteLine(ex.StackTrace);
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex.InnerException);
+                await PageDialogService.DisplayAlertAsync(AppResources.Error, AppResources.Something_Went_Wrong, AppResources.Ok);
             }
 
             userDialogs.HideLoading();
@@ -165,7 +166,7 @@ namespace SyvoLio.ViewModels
             {
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
-                    if (result.Status && result.Result != null)
+                    if (result?.Status == true && result.Result != null)
                     {
                         if (result.Result.topics?.Count > 0 && selectedAccount != null)
                         {

@@ -75,6 +75,7 @@ namespace SyvoLio.ViewModels
                 Console.WriteLine(ex.StackTrace);
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex.InnerException);
+                await PageDialogService.DisplayAlertAsync(AppResources.Error, AppResources.Something_Went_Wrong, AppResources.Ok);
             }
         }
     }

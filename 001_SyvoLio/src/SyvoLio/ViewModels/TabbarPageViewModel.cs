@@ -698,7 +698,7 @@ namespace SyvoLio.ViewModels
                     }
                     if (tabbedPage.Children[1] is NavigationPage navigationPage7 && navigationPage7.CurrentPage is ContentPage contentPage2 && contentPage2.Content is StackLayout stackLayout1 && stackLayout1.Children[0] is FileClaimPage fileClaimPage1)
                         fileClaimPage1.ClearValidationFields();
-                    var claimPlan = responseofHomeDetails.Result?.plans.FirstOrDefault(x => x.canSubmitClaims);
+                    var claimPlan = responseofHomeDetails?.Result?.plans?.FirstOrDefault(x => x.canSubmitClaims);
                     var canSubmitClaims = claimPlan?.canSubmitClaims ?? false;
                     if (!canSubmitClaims)
                     {
@@ -1197,7 +1197,7 @@ namespace SyvoLio.ViewModels
             if (ExtensionUtility.SelectedExpense != null && ExtensionUtility.SelectedPayment != null)
             {
                 SelectedExpense = ExpensesItemSource?.Where(x => x.name == ExtensionUtility.SelectedExpense)?.FirstOrDefault();
-                selectedPayment = paymentItemSource?.Where(x => x.name == ExtensionUtility.SelectedPayment)?.FirstOrDefault();
+                SelectedPayment = paymentItemSource?.Where(x => x.name == ExtensionUtility.SelectedPayment)?.FirstOrDefault();
                 ExtensionUtility.SelectedExpense = null;
                 ExtensionUtility.SelectedPayment = null;
             }
@@ -1248,7 +1248,7 @@ namespace SyvoLio.ViewModels
             if (provider != null && provider.Count > 0)
             {
                 ProviderHR = (provider.Count * 35).ToString();
-                if (provider.Count * 35 > 350)
+                if (provider.Count * 35 > 300)
                     ProviderHR = "300";
                 ProviderItemSource = new ObservableCollection<Provider>(provider);
             }

@@ -129,7 +129,7 @@ namespace SyvoLio.ViewModels
                     Analytics.TrackEvent(ErrorLogResources.TransactionDetail_OnNavigatedTo + "," + ErrorLogResources.TransactionDetailPage_ViewModel);
                     json = (Transaction)parameters["TransactionJson"];
                     ClaimId_Account = AppResources.Claim_LineID + " & " + AppResources.Account;
-                    ShowViewBasedOnPlan(json.transactionType, json);
+                    ShowViewBasedOnPlan(json.transactionType ?? string.Empty, json);
 
                     PlanName = json.transactionType ?? "-";
                     Account = json.planName;                    

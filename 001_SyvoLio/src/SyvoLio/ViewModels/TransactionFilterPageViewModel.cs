@@ -170,18 +170,18 @@ namespace SyvoLio.ViewModels
                     if (ApplicationStore.Properties.ContainsKey("SelectedStatus"))
                     {
                         SelectedStatus = (string)ApplicationStore.Properties["SelectedStatus"];
-                        SelectedStatusIndex = StatusItemSource.IndexOf(SelectedStatus);
+                        SelectedStatusIndex = StatusItemSource?.IndexOf(SelectedStatus) ?? -1;
                     }
                     if (ApplicationStore.Properties.ContainsKey("SelectedType"))
                     {
                         SelectedType = (string)ApplicationStore.Properties["SelectedType"];
-                        SelectedTypeIndex = TypeItemSource.IndexOf(SelectedType);
+                        SelectedTypeIndex = TypeItemSource?.IndexOf(SelectedType) ?? -1;
                     }
                     if (ApplicationStore.Properties.ContainsKey("SelectedPlan"))
                     {
                         string plan = (string)ApplicationStore.Properties["SelectedPlan"];
                         SelectedPlan = ExtensionUtility.filterMetadata?.planName?.Where(x => x.value == plan)?.FirstOrDefault()?.displayName;
-                        SelectedPlanIndex = PlanItemSource.IndexOf(SelectedPlan);
+                        SelectedPlanIndex = PlanItemSource?.IndexOf(SelectedPlan) ?? -1;
                     }
                     if (ApplicationStore.Properties.ContainsKey("SelectedFromDate"))
                     {

@@ -26,7 +26,7 @@ namespace SyvoLio.Views
             {
                 if (Editorview.Text.Length > 1000)
                 {
-                    msgEditor.Text = Editorview.Text.Remove(Editorview.Text.Length - 1);
+                    msgEditor.Text = Editorview.Text.Remove(1000);
                 }
                 else
                 {

@@ -19,19 +19,11 @@ namespace SyvoLio.Views
             // iOS padding for iPhone X/XS/XR
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
-            MessagingCenter.Subscribe<string>(this, "UpdatePage", (sender) =>
-            {
-                var isEnable = DependencyService.Get<IAppSettingsHelper>().GettNotificationStatus();
-                UpdateState(isEnable);
-
-                Task.Run(async () => await CheckBiometricOption());
-            });
-
             if (Application.Current.Properties.ContainsKey("Is_Biometric_On"))
             {
                 biomeric_switch.IsToggled = (bool) Application.Current.Properties["Is_Biometric_On"];
             }
-            Task.Run(async () => await CheckBiometricOption());
+            Device.BeginInvokeOnMainThread(async () => await CheckBiometricOption());
         }
 
         private void BiometricSwitch_Toggled(object sender, ToggledEventArgs e)
@@ -48,6 +40,13 @@ namespace SyvoLio.Views
         {
             base.OnAppearing();
             ExtensionUtility.isMasterPageOpened = true;
+            MessagingCenter.Subscribe<string>(this, "UpdatePage", (sender) =>
+            {
+                var isEnable = DependencyService.Get<IAppSettingsHelper>().GettNotificationStatus();
+                UpdateState(isEnable);
+
+                Device.BeginInvokeOnMainThread(async () => await CheckBiometricOption());
+            });
             if (BindingContext is SettingsPageViewModel vm)
             {
                 var isEnable = vm.GetNotificationState();

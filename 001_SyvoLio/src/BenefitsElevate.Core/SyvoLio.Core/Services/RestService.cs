@@ -11,6 +11,7 @@ using Prism.AppModel;
 using Prism.Logging;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -221,7 +222,7 @@ namespace SyvoLio.Services
 
         public async Task<IOperationResult<Profile>> GetProfileDetails(string empid, bool forceToRefresh = false)
         {
-            Analytics.TrackEvent(ErrorLogResources.GetMessagesList_API_Call);
+            Analytics.TrackEvent(ErrorLogResources.GetProfileDetails_API_Call);
             IOperationResult<Profile> operationResult = new OperationResult<Profile>();
             try
             {
@@ -267,7 +268,7 @@ namespace SyvoLio.Services
                 logger.Log(ex, Category.Debug, Priority.None);
                 Crashes.TrackError(ex.InnerException);
                 Crashes.TrackError(ex);
-                Analytics.TrackEvent(ErrorLogResources.GetMessagesList_API_crash + empid);
+                Analytics.TrackEvent(ErrorLogResources.GetProfileDetails_API_crash + empid);
             }
 
             return operationResult;
@@ -367,7 +368,7 @@ namespace SyvoLio.Services
                 logger.Log(ex, Category.Debug, Priority.None);
                 Crashes.TrackError(ex.InnerException);
                 Crashes.TrackError(ex);
-                Analytics.TrackEvent(ErrorLogResources.GetSubmitClaim_API_Call + empid);
+                Analytics.TrackEvent(ErrorLogResources.GetSubmitClaim_API_Crash + empid);
             }
 
             return operationResult;
@@ -390,7 +391,7 @@ namespace SyvoLio.Services
                 AddHeaders(authToken);
                 var employeeId = await SecureStorage.GetAsync("EmployeeId");
                 var url = $"{Constants.API_BASE_ADDRESS}/api/Claims/CheckCoverage/{(string.IsNullOrEmpty(checkCoverage.employeeId) ? employeeId : checkCoverage.employeeId)}";
-                url += $"?coverageId={checkCoverage.coverageId}&startDate={checkCoverage.startDate.ToString("MM/dd/yyyy")}&endDate={checkCoverage.endDate.ToString("MM/dd/yyyy")}";
+                url += $"?coverageId={checkCoverage.coverageId}&startDate={checkCoverage.startDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)}&endDate={checkCoverage.endDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)}";
 
 
                 var response = await client.GetAsync(url);
@@ -526,7 +527,7 @@ namespace SyvoLio.Services
                 logger.Log(ex, Category.Debug, Priority.None);
                 Crashes.TrackError(ex.InnerException);
                 Crashes.TrackError(ex);
-                Analytics.TrackEvent(ErrorLogResources.PostSubmitClaim_API_Crash + empid);
+                Analytics.TrackEvent(ErrorLogResources.PostUploadDocument_API_Crash + empid);
             }
 
             return operationResult;

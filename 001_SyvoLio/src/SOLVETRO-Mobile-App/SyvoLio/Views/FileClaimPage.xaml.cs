@@ -107,7 +107,7 @@ namespace SyvoLio.Views
             else
             {
                 if (
-                  (string.IsNullOrEmpty(planPicker.SelectedItem as string)
+                  (planPicker.SelectedItem == null
                   || planPicker.SelectedIndex == 0) &&
                    !(ClaimStatusService.isOnlynfRedent.HasValue
                  && ClaimStatusService.isOnlynfRedent.Value == true)
@@ -143,6 +143,8 @@ namespace SyvoLio.Views
                 if (!(ClaimStatusService.isOnlynfRedent.HasValue
                  && ClaimStatusService.isOnlynfRedent.Value == true))
                 {
+                    frm_fromDate.BorderColor = frm_toDate.BorderColor = (Color)Application.Current.Resources["FrameBorderColor"];
+                    lbl_DateValidation.IsVisible = false;
                     if (string.IsNullOrWhiteSpace(fromDate.Date.ToString()) || fromDate.Date.Date == DateTime.MinValue)
                     {
                         frm_fromDate.BorderColor = (Color)Application.Current.Resources["FrameBorderColor"];
@@ -197,7 +199,7 @@ namespace SyvoLio.Views
                   && ClaimStatusService.isOnlynfRedent.Value == true)
                     )
                 {
-                    if (string.IsNullOrEmpty(paymentPicker.SelectedItem as string)
+                    if (paymentPicker.SelectedItem == null
                       || paymentPicker.SelectedIndex == 0)
                     {
                         frm_payment.BorderColor = Color.Red;
@@ -206,7 +208,7 @@ namespace SyvoLio.Views
                     }
                 }
                 //Expense Validation
-                if (string.IsNullOrEmpty(expensePicker.SelectedItem as string)
+                if (expensePicker.SelectedItem == null
                   || expensePicker.SelectedIndex == 0)
                 {
                     frm_claim.BorderColor = Color.Red;
@@ -300,7 +302,7 @@ namespace SyvoLio.Views
                         }
                         else
                         {
-                            if (providerResult?.FirstOrDefault()?.name.Length == 0)
+                            if ((providerResult?.FirstOrDefault()?.name.Length ?? 0) == 0)
                             {
                                 providerListView.IsVisible = false;
                             }
@@ -444,7 +446,7 @@ namespace SyvoLio.Views
 
         ~FileClaimPage()
         {
-            Focused += providerEntry_Unfocused;
+            Focused -= providerEntry_Unfocused;
         }
     }
 }

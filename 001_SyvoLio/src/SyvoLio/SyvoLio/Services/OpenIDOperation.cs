@@ -106,6 +106,7 @@ namespace SyvoLio.Services
             }
             catch (Exception ex)
             {
+                userDialogs.HideLoading();
                 Crashes.TrackError(ex.InnerException);
                 Crashes.TrackError(ex);
                 Analytics.TrackEvent(ErrorLogResources.GetLogin_OIDC + "EmployeeId");

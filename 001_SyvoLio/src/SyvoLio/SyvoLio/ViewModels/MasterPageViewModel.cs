@@ -101,18 +101,6 @@ namespace SyvoLio.ViewModels
             this.dependencyService = dependencyService;
             this.openIDOperation = openIDOperation;
 
-            MessagingCenter.Subscribe<string>(this, "Timeout", (sender) =>
-            {
-                if (sender == "true")
-                {
-                    ExecuteLogoutCommand();
-                }
-                else if (sender == "force_close")
-                {
-                    ClearOidcCache();
-                }
-            });
-
             SetAppVersion();
             MenuItemsSource = GetMasterPageLists();
             ListHeight = "310";
@@ -178,10 +166,19 @@ namespace SyvoLio.ViewModels
             ExtensionUtility.firstTime = true;
             ExtensionUtility.tabbarIndex = 0;
             userDialogs.ShowLoading(AppResources.Logging_Out);
-            await ClearApplicationStoreCache(true);
-            ClearingAccessandRefreshToken();
-            dependencyService.Get<IClearCookies>().Clear();
-            await openIDOperation.LogoutAsync();
+            try
+            {
+                await ClearApplicationStoreCache(true);
+                ClearingAccessandRefreshToken();
+                dependencyService.Get<IClearCookies>().Clear();
+                await openIDOperation.LogoutAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.StackTrace);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex.InnerException);
+            }
             App.IsUserLoggedIn = false;
             await navigationService.NavigateAsync(nameof(LoginPage));
             userDialogs.HideLoading();
@@ -249,13 +246,23 @@ namespace SyvoLio.ViewModels
 
         public void OnDisappearing()
         {
-            ClearApplicationStoreCache();
+            ClearApplicationStoreCache(!App.IsUserLoggedIn);
             MessagingCenter.Unsubscribe<string>(this, "Timeout");
         }
 
         public void OnAppearing()
         {
-
+            MessagingCenter.Subscribe<string>(this, "Timeout", (sender) =>
+            {
+                if (sender == "true")
+                {
+                    ExecuteLogoutCommand();
+                }
+                else if (sender == "force_close")
+                {
+                    ClearOidcCache();
+                }
+            });
         }
     }
 

@@ -98,6 +98,7 @@ namespace SyvoLio.ViewModels
             }
             catch (Exception ex)
             {
+                userDialogs.HideLoading();
                 Console.WriteLine(ex.StackTrace);
                 logger.Log(ex, Prism.Logging.Category.Debug, Prism.Logging.Priority.None);
                 Crashes.TrackError(ex);

@@ -180,7 +180,7 @@ namespace SyvoLio.ViewModels
         {
             value = ConvertUTCtoLocal(value);
 
-            TimeSpan ts = new TimeSpan(DateTime.Now.Ticks - value.Ticks);
+            TimeSpan ts = new TimeSpan(DateTime.Today.Ticks - value.Date.Ticks);
             double diff = ts.TotalSeconds;
             if (diff < 86400)
             {
@@ -323,7 +323,7 @@ namespace SyvoLio.ViewModels
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
-                Logger.Log(ex, Category.Debug, Priority.None);
+                Logger?.Log(ex, Category.Debug, Priority.None);
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex.InnerException);
             }

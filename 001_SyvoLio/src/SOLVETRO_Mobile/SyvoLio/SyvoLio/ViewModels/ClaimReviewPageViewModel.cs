@@ -256,7 +256,7 @@ namespace SyvoLio.ViewModels
                 UserDialogs.ShowLoading();
                 if (isFromSubmitDocument)
                 {
-                    SubmitDocumentationAPICall(empId);
+                    await SubmitDocumentationAPICall(empId);
                     return;
                 }
                 else
@@ -270,6 +270,7 @@ namespace SyvoLio.ViewModels
                 logger.Log(ex, Category.Debug, Priority.None);
                 Crashes.TrackError(ex);
                 Crashes.TrackError(ex.InnerException);
+                ShowAlert(AppResources.Something_Went_Wrong);
             }
             UserDialogs.HideLoading();
         }
@@ -298,6 +299,8 @@ namespace SyvoLio.ViewModels
                 parameter.Add("confirm", AppResources.Confirmation);
                 await navigationService.NavigateAsync("RGPopupPage", parameter);
             }                   
+            else
+                ShowAlert(AppResources.Something_Went_Wrong);
         }
         private async Task SubmitDocumentationAPICall(String empId)
         {

@@ -6,6 +6,7 @@ using Acr.UserDialogs;
 using SyvoLio.Models;
 using SyvoLio.Resources;
 using SyvoLio.Services;
+using Microsoft.AppCenter.Crashes;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -75,80 +76,90 @@ namespace SyvoLio.ViewModels
         /// </summary>
         private async Task GetUserProfileDetail()
         {
-            if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+            try
             {
-                userDialogs.ShowLoading();
-                var empId = await SecureStorage.GetAsync("EmployeeId");
-                var result = await RestService.GetProfileDetails(empId);
-
-                if (result != null)
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
-                    ProfileDetail = result.Result;
-                    Address = new ObservableCollection<string>();
-                    EmailMobile = new ObservableCollection<ProfileUI>();
-                    HomeWorkPhn = new ObservableCollection<ProfileUI>();
+                    userDialogs.ShowLoading();
+                    var empId = await SecureStorage.GetAsync("EmployeeId");
+                    var result = await RestService.GetProfileDetails(empId);
 
-                    if (!string.IsNullOrEmpty(result.Result.addressLine1))
-                        Address.Add(result?.Result?.addressLine1);
-
-                    if (!string.IsNullOrEmpty(result.Result.addressLine2))
-                        Address.Add(result?.Result?.addressLine2);
-
-                    if (!string.IsNullOrEmpty(result.Result.city))
+                    if (result != null)
                     {
-                        var country = result.Result.city + ", " + result.Result.state + " " + result.Result.zipCode;
-                        if (!string.IsNullOrEmpty(result.Result.zipCodeLast4))
-                            country = country + "-" + result.Result.zipCodeLast4;
-                        Address.Add(country);
-                    }
+                        ProfileDetail = result.Result;
+                        Address = new ObservableCollection<string>();
+                        EmailMobile = new ObservableCollection<ProfileUI>();
+                        HomeWorkPhn = new ObservableCollection<ProfileUI>();
 
+                        if (!string.IsNullOrEmpty(result.Result.addressLine1))
+                            Address.Add(result?.Result?.addressLine1);
 
+                        if (!string.IsNullOrEmpty(result.Result.addressLine2))
+                            Address.Add(result?.Result?.addressLine2);
 
-                    if (!string.IsNullOrEmpty(result.Result.email))
-                    {
-                        EmailMobile.Add(new ProfileUI()
+                        if (!string.IsNullOrEmpty(result.Result.city))
                         {
-                            headerTitle = AppResources.Email,
-                            value = result.Result.email,
-                            Index = EmailMobile.Count
-                        });
-                    }
+                            var country = result.Result.city + ", " + result.Result.state + " " + result.Result.zipCode;
+                            if (!string.IsNullOrEmpty(result.Result.zipCodeLast4))
+                                country = country + "-" + result.Result.zipCodeLast4;
+                            Address.Add(country);
+                        }
 
-                    if (!string.IsNullOrEmpty(result.Result.mobilePhone))
-                    {
-                        EmailMobile.Add(new ProfileUI()
-                        {
-                            headerTitle = AppResources.Mobile_Phone,
-                            value = GetFormattedMobileNumber(result.Result.mobilePhone),
-                            Index = EmailMobile.Count
-                        });
-                    }
 
-                    if (!string.IsNullOrEmpty(result.Result.homePhone))
-                    {
-                        HomeWorkPhn.Add(new ProfileUI()
-                        {
-                            headerTitle = AppResources.Home,
-                            value = GetFormattedMobileNumber(result.Result.homePhone),
-                            extvalue = result.Result.homePhoneExtension,
-                            extLabel = GetExtentionLabel(result.Result.homePhoneExtension),
-                            Index = HomeWorkPhn.Count
-                        });
-                    }
 
-                    if (!string.IsNullOrEmpty(result.Result.workPhone))
-                    {
-                        HomeWorkPhn.Add(new ProfileUI()
+                        if (!string.IsNullOrEmpty(result.Result.email))
                         {
-                            headerTitle = AppResources.Work_Phone,
-                            value = GetFormattedMobileNumber(result.Result.workPhone),
-                            extvalue = result.Result.workPhoneExtension,
-                            extLabel = GetExtentionLabel(result.Result.workPhoneExtension),
-                            Index = HomeWorkPhn.Count
-                        });
+                            EmailMobile.Add(new ProfileUI()
+                            {
+                                headerTitle = AppResources.Email,
+                                value = result.Result.email,
+                                Index = EmailMobile.Count
+                            });
+                        }
+
+                        if (!string.IsNullOrEmpty(result.Result.mobilePhone))
+                        {
+                            EmailMobile.Add(new ProfileUI()
+                            {
+                                headerTitle = AppResources.Mobile_Phone,
+                                value = GetFormattedMobileNumber(result.Result.mobilePhone),
+                                Index = EmailMobile.Count
+                            });
+                        }
+
+                        if (!string.IsNullOrEmpty(result.Result.homePhone))
+                        {
+                            HomeWorkPhn.Add(new ProfileUI()
+                            {
+                                headerTitle = AppResources.Home,
+                                value = GetFormattedMobileNumber(result.Result.homePhone),
+                                extvalue = result.Result.homePhoneExtension,
+                                extLabel = GetExtentionLabel(result.Result.homePhoneExtension),
+                                Index = HomeWorkPhn.Count
+                            });
+                        }
+
+                        if (!string.IsNullOrEmpty(result.Result.workPhone))
+                        {
+                            HomeWorkPhn.Add(new ProfileUI()
+                            {
+                                headerTitle = AppResources.Work_Phone,
+                                value = GetFormattedMobileNumber(result.Result.workPhone),
+                                extvalue = result.Result.workPhoneExtension,
+                                extLabel = GetExtentionLabel(result.Result.workPhoneExtension),
+                                Index = HomeWorkPhn.Count
+                            });
+                        }
                     }
+                    userDialogs.HideLoading();
                 }
+            }
+            catch (Exception ex)
+            {
                 userDialogs.HideLoading();
+                Console.WriteLine(ex.StackTrace);
+                Crashes.TrackError(ex);
+                Crashes.TrackError(ex.InnerException);
             }
         }
 

@@ -163,6 +163,7 @@ namespace SyvoLio.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex.InnerException);
+                await pageDialogService.DisplayAlertAsync(AppResources.Error, AppResources.Something_Went_Wrong, AppResources.Ok);
             }
         }
 
@@ -180,6 +181,7 @@ namespace SyvoLio.ViewModels
                 Console.WriteLine(ex.StackTrace);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex.InnerException);
+                await pageDialogService.DisplayAlertAsync(AppResources.Error, AppResources.Something_Went_Wrong, AppResources.Ok);
             }
         }
 
