@@ -26,7 +26,7 @@ namespace SyvoLio.ViewModels
         Transaction json;
         string amountPaid;
         string account;
-        string claimId;
+        string claimLineId;
         string claimFormId;
         string startDateTransaction;
         string endDateTransaction;
@@ -60,7 +60,7 @@ namespace SyvoLio.ViewModels
 
         public string AmountPaid { get => amountPaid; set => SetProperty(ref amountPaid, value); }
         public string Account { get => account; set => SetProperty(ref account, value); }
-        public string ClaimLineId { get => claimId; set => SetProperty(ref claimId, value); }
+        public string ClaimLineId { get => claimLineId; set => SetProperty(ref claimLineId, value); }
         public string ClaimFormId { get => claimFormId; set => SetProperty(ref claimFormId, value); }
         public string StartDateTransaction { get => startDateTransaction; set => SetProperty(ref startDateTransaction, value); }
         public string EndDateTransaction { get => endDateTransaction; set => SetProperty(ref endDateTransaction, value); }
