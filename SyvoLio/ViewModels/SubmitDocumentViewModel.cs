@@ -211,11 +211,11 @@ namespace SyvoLio.ViewModels
 
             if (TransactionDetail?.ineligibleAmount is object)
             {
-                BenefitsList grantAmount = new BenefitsList();
-                decimal grantAmountValue = Convert.ToDecimal(TransactionDetail.ineligibleAmount);
-                grantAmount.Name = "Repayment Required Amount";
-                grantAmount.Amount = GetAmount(grantAmountValue);
-                benefitsListData.Add(grantAmount);
+                BenefitsList ineligibleAmount = new BenefitsList();
+                decimal ineligibleAmountValue = Convert.ToDecimal(TransactionDetail.ineligibleAmount);
+                ineligibleAmount.Name = "Repayment Required Amount";
+                ineligibleAmount.Amount = GetAmount(ineligibleAmountValue);
+                benefitsListData.Add(ineligibleAmount);
             }
 
             if (TransactionDetail?.repaidAmount is object)
