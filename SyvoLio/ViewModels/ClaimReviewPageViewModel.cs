@@ -304,14 +304,14 @@ namespace SyvoLio.ViewModels
         }
         private async Task SubmitDocumentationAPICall(String empId)
         {
-            var result = new SubmitDocumentation
+            var request = new SubmitDocumentation
             {
                 swipeId = TransactionDetail.rawRequestId,
                 userDocumentIds = AttachmentList.Where(x => !String.IsNullOrEmpty(x.Id)).Select(x => x.Id).ToList()
             };
-            if (result.userDocumentIds != null && result.userDocumentIds?.Count > 0)
+            if (request.userDocumentIds != null && request.userDocumentIds?.Count > 0)
             {
-                var response = await RestService.SubmitDocumentation(empId, result);
+                var response = await RestService.SubmitDocumentation(empId, request);
                 if (response.Status)
                 {
                     ExtensionUtility.transactions = null;
