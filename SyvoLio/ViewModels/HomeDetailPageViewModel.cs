@@ -346,9 +346,9 @@ namespace SyvoLio.ViewModels
             CardStatus = string.IsNullOrEmpty(details.cardStatus) ? string.Empty : details.cardStatus;
             IsbothBtnVisible = details.canSubmitClaims ? true : false;
             IsStatusVisible = details.StatusIsVisible;
-            StatusColor = (Color)details.StatusColor;
+            StatusColor = details.StatusColor;
             AmountPaidText = PriceFormat(Convert.ToDecimal(details.planDetails.amountPaid));
-            AvailableBalance = PriceFormat(Convert.ToDecimal(details.balance));
+            AvailableBalance = PriceFormat(details.balance);
             AnnualContribution = details.planDetails.election.HasValue ? PriceFormat(Convert.ToDecimal(details.planDetails.election)) : string.Empty;
             IsEmployerContribution = details.planDetails.employerContribution.HasValue ? true : false;
             EmployerContribution = IsEmployerContribution ? PriceFormat(Convert.ToDecimal(details.planDetails.employerContribution)) : string.Empty;
