@@ -136,8 +136,8 @@ namespace SyvoLio.ViewModels
                     ClaimLineId = json.claimLineId ?? "-";
                     ClaimFormId = json.claimFormId ?? "-";
 
-                    json.startDateDisplayString = StartDateTransaction = DateFormat((DateTime)(json.startDate == null ? DateTime.Now : json.startDate));
-                    json.endDateDisplayString = EndDateTransaction = DateFormat((DateTime)(json.endDate == null ? DateTime.Now : json.endDate));
+                    json.startDateDisplayString = StartDateTransaction = DateFormat(json.startDate == null ? DateTime.Now : json.startDate);
+                    json.endDateDisplayString = EndDateTransaction = DateFormat(json.endDate == null ? DateTime.Now : json.endDate);
                     AmountApproved = GetAmount(Convert.ToDecimal(json.amountApproved));
                     AmountRequested = GetAmount(Convert.ToDecimal(json.amountRequested));
                     json.amountPaidDisplayString = AmountPaid = GetAmount(Convert.ToDecimal(json.amountPaid));
@@ -148,11 +148,11 @@ namespace SyvoLio.ViewModels
                     StatusColor = json.statusTextColor;
                     Description = json.description ?? "-";
                     DepositAmount = "(" + GetAmount(json.amount.GetValueOrDefault()) + ")";
-                    DepositDate = DateFormat((DateTime)(json.depositDate == null ? DateTime.Now : json.depositDate));
+                    DepositDate = DateFormat(json.depositDate == null ? DateTime.Now : json.depositDate);
                     PaymentType = json.paymentType ?? "-";
                     PaymentID = json.paymentId ?? "-";
                     PaidTo = json.paidTo ?? "-";
-                    PaymentDate = DateFormat((DateTime)(json.paymentDate == null ? DateTime.Now : json.paymentDate));
+                    PaymentDate = DateFormat(json.paymentDate == null ? DateTime.Now : json.paymentDate);
                     json.paymentDetail?.ForEach(x =>
                     {
                         decimal amount = Convert.ToDecimal(x.claimPaidAmount);
@@ -204,8 +204,8 @@ namespace SyvoLio.ViewModels
             Account = details.planName;
             ClaimLineId = details.claimLineId ?? "";
             IsClaimLineIDVisible = String.IsNullOrEmpty(ClaimLineId) ? false : true;
-            StartDateTransaction = DateFormat((DateTime)(details.startDate == null ? DateTime.Now : details.startDate));
-            EndDateTransaction = DateFormat((DateTime)(details.endDate == null ? DateTime.Now : details.endDate));
+            StartDateTransaction = DateFormat(details.startDate == null ? DateTime.Now : details.startDate);
+            EndDateTransaction = DateFormat(details.endDate == null ? DateTime.Now : details.endDate);
             AmountRequested = GetAmount(Convert.ToDecimal(details.amountRequested));
             AmountPaid = GetAmount(Convert.ToDecimal(details.amountPaid));
 
