@@ -164,7 +164,7 @@ namespace SyvoLio.ViewModels
 
         public string PriceFormat(decimal value)
         {
-            value = Math.Round(Convert.ToDecimal(value), 2);
+            value = Math.Round(value, 2);
             string stringValue = value.ToString();
             if (stringValue.Contains('-'))
             {
@@ -267,7 +267,7 @@ namespace SyvoLio.ViewModels
 
         public string GetAmount(decimal value)
         {
-            value = Math.Round(Convert.ToDecimal(value), 2);
+            value = Math.Round(value, 2);
             string stringValue = value.ToString();
             if (stringValue.Contains('-'))
             {
