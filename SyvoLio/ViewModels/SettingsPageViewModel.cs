@@ -90,8 +90,7 @@ namespace SyvoLio.ViewModels
 
         public bool GetNotificationState()
         {
-            var isNotificationChecked = DependencyService.Get<IAppSettingsHelper>().GettNotificationStatus();
-            return isNotificationChecked;
+            return DependencyService.Get<IAppSettingsHelper>().GettNotificationStatus();
         }
         #endregion
     }
