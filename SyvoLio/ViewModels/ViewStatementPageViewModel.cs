@@ -39,7 +39,7 @@ namespace SyvoLio.ViewModels
 
         public List<StatementList> GetLists()
         {
-            List<StatementList> statementList = new List<StatementList>()
+            return new List<StatementList>()
             {
                 new StatementList { StatementMonth = "March 2020"},
                 new StatementList { StatementMonth = "June 2020" },
@@ -47,7 +47,6 @@ namespace SyvoLio.ViewModels
                 new StatementList { StatementMonth = "August 2020" },
                 new StatementList { StatementMonth = "September 2020" },
             };
-            return statementList;
         }
 
     }
