@@ -99,10 +99,10 @@ namespace SyvoLio.ViewModels
 
                         if (!string.IsNullOrEmpty(result.Result.city))
                         {
-                            var country = result.Result.city + ", " + result.Result.state + " " + result.Result.zipCode;
+                            var cityStateZip = result.Result.city + ", " + result.Result.state + " " + result.Result.zipCode;
                             if (!string.IsNullOrEmpty(result.Result.zipCodeLast4))
-                                country = country + "-" + result.Result.zipCodeLast4;
-                            Address.Add(country);
+                                cityStateZip = cityStateZip + "-" + result.Result.zipCodeLast4;
+                            Address.Add(cityStateZip);
                         }
 
 
@@ -166,9 +166,9 @@ namespace SyvoLio.ViewModels
         /// <summary>
         /// Method to return extention values
         /// </summary>
-        private string GetExtentionLabel(string homePhoneExtension)
+        private string GetExtentionLabel(string phoneExtension)
         {
-                if (!string.IsNullOrEmpty(homePhoneExtension))
+                if (!string.IsNullOrEmpty(phoneExtension))
                     return ", Ext ";
             return "";
         }
