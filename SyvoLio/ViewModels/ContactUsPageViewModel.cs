@@ -182,9 +182,9 @@ namespace SyvoLio.ViewModels
                             if (string.IsNullOrEmpty(selectedAccount.cardStatus))
                             {
                                 List<string> localDataList = new List<string>();
-                                List<Topic> requiredBenefitsList = result.Result.topics.Where(x => x.requiresBenefitsCard == false).ToList();
+                                List<Topic> topicsWithoutCard = result.Result.topics.Where(x => x.requiresBenefitsCard == false).ToList();
 
-                                foreach (var item in requiredBenefitsList)
+                                foreach (var item in topicsWithoutCard)
                                 {
                                     foreach (var valid in item.validPlanTypes)
                                     {
