@@ -14,16 +14,16 @@ namespace SyvoLio.Views
         {
             return new DataTemplate(() =>
             {
-                var view_0 = new PancakeView
+                var card = new PancakeView
                 {
                     Padding = new Thickness(10)
                 };
-                view_0.SetDynamicResource(VisualElement.StyleProperty, "pancakeViewStyle");
-                var view = new Label();
-                view.SetBinding(Label.TextProperty, new Binding());
-                view.SetDynamicResource(VisualElement.StyleProperty, "TransLabelFontStyle");
-                view_0.Content = view;
-                return view_0;
+                card.SetDynamicResource(VisualElement.StyleProperty, "pancakeViewStyle");
+                var label = new Label();
+                label.SetBinding(Label.TextProperty, new Binding());
+                label.SetDynamicResource(VisualElement.StyleProperty, "TransLabelFontStyle");
+                card.Content = label;
+                return card;
             });
         }
     }
