@@ -84,7 +84,7 @@ namespace SyvoLio.Views
 
                     decimal amtConversion = Math.Round(Convert.ToDecimal(amount), 2);
                     //check if values are greater than $1,000,000
-                    if (!amount.Contains('.') && amount.Length >= 7 && amtConversion > Math.Round(Convert.ToDecimal(1000000), 2))
+                    if (!amount.Contains('.') && amount.Length >= 7 && amtConversion > 1000000m)
                     {
                         lbl_AmountValidation.IsVisible = true;
                         lbl_AmountValidation.Text = "Please enter a value less than or equal to $1,000,000";
@@ -92,7 +92,7 @@ namespace SyvoLio.Views
                         isValid = false;
                     }
                     //check cents
-                    if (amount.Contains('.') && amount.Length >= 7 && amtConversion > Math.Round(Convert.ToDecimal(1000000), 2))
+                    if (amount.Contains('.') && amount.Length >= 7 && amtConversion > 1000000m)
                     {
                         lbl_AmountValidation.IsVisible = true;
                         lbl_AmountValidation.Text = "Please enter a value less than or equal to $1,000,000";
@@ -100,7 +100,7 @@ namespace SyvoLio.Views
                         isValid = false;
                     }
                     //check less than 1 or 0.01
-                    if (amtConversion < Math.Round(Convert.ToDecimal(0.01), 2))
+                    if (amtConversion < 0.01m)
                     {
                         lbl_AmountValidation.IsVisible = true;
                         lbl_AmountValidation.Text = "Please enter a value greater than or equal to $.01";
