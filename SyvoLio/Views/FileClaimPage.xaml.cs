@@ -43,7 +43,7 @@ namespace SyvoLio.Views
                 if (amountEntry.Text.Contains('$'))
                     amount = amountEntry.Text.Substring(1);
                 else
-                    amount = amountEntry.Text.ToString();
+                    amount = amountEntry.Text;
             }
 
             if (!string.IsNullOrEmpty(amountEntry.Text)
