@@ -22,8 +22,8 @@ namespace SyvoLio.Views
         {
              try
              {
-            var isPresentedProperty = sender as MasterPage;
-            if (isPresentedProperty.IsPresented
+            var masterPage = sender as MasterPage;
+            if (masterPage.IsPresented
                 && (Detail as NavigationPage)?.CurrentPage is TabbarPage tabbedPage
                 && (tabbedPage.Children[1] as NavigationPage)?.CurrentPage is ContentPage contentPage
                 && (contentPage.Content as StackLayout)?.Children[0] is FileClaimPage fileClaimPage)
@@ -149,8 +149,7 @@ namespace SyvoLio.Views
 
         protected override void OnAppearing()
         {
-            var bindingContext = base.BindingContext;
-            if (bindingContext is MasterPageViewModel vm)
+            if (BindingContext is MasterPageViewModel vm)
             {
                 MessagingCenter.Subscribe<string>(this, "CloseMasterPage", sender =>
                 {
