@@ -21,9 +21,9 @@ namespace SyvoLio.Views
 
             if (parameter is Plan)
             {
-                if (this.BindingContext is TabbarPageViewModel page)
+                if (this.BindingContext is TabbarPageViewModel viewModel)
                 {
-                    page.NavigateToHomeDetailsPage(parameter as Plan);
+                    viewModel.NavigateToHomeDetailsPage(parameter as Plan);
                 }
             }
         }
