@@ -39,17 +39,17 @@ namespace SyvoLio.Views
             });
         }
 
-        private async void btn3_Tapped(object sender, EventArgs e)
+        private async void NextBtn_Tapped(object sender, EventArgs e)
         {
             try
             {
-                if (TooltipEffect.GetHasTooltip(btn3))
+                if (TooltipEffect.GetHasTooltip(attachmentInfoIcon))
                 {
                     // Workaround for determining when to hide vs. show tooltip
                     // since the tap events for DataTemplate item don't seem to consistently
                     // get fired when you are trying to cause the tap to hide the tooltip
-                    TooltipEffect.SetHasTooltip(btn3, false);
-                    TooltipEffect.SetHasTooltip(btn3, true);
+                    TooltipEffect.SetHasTooltip(attachmentInfoIcon, false);
+                    TooltipEffect.SetHasTooltip(attachmentInfoIcon, true);
                 }
 
                 bool isValid = true;

@@ -378,10 +378,10 @@ namespace SyvoLio.Views
 
         public void ClearPopup()
         {
-            if (TooltipEffect.GetHasTooltip(btn3))
+            if (TooltipEffect.GetHasTooltip(attachmentInfoIcon))
             {
-                TooltipEffect.SetHasTooltip(btn3, false);
-                TooltipEffect.SetHasTooltip(btn3, true);
+                TooltipEffect.SetHasTooltip(attachmentInfoIcon, false);
+                TooltipEffect.SetHasTooltip(attachmentInfoIcon, true);
             }
         }
         private void AddAttachment_Tapped(object sender, EventArgs e)

@@ -55,10 +55,10 @@ namespace SyvoLio.Views
 
         public void ClosePopup()
         {
-            if (TooltipEffect.GetHasTooltip(btn3))
+            if (TooltipEffect.GetHasTooltip(attachmentInfoIcon))
             {
-                TooltipEffect.SetHasTooltip(btn3, false);
-                TooltipEffect.SetHasTooltip(btn3, true);
+                TooltipEffect.SetHasTooltip(attachmentInfoIcon, false);
+                TooltipEffect.SetHasTooltip(attachmentInfoIcon, true);
             }
         }
 
