@@ -26,7 +26,7 @@ namespace SyvoLio.Droid.PlatformServices
             do
             {
                 resizeFactor -= 0.05f;
-                resizedImageData = this.ResizeImage(imageData, (float)resizeFactor);
+                resizedImageData = this.ResizeImage(imageData, resizeFactor);
             }
             while (resizedImageData.Length >= maxSize && resizeFactor > 0.1f);
             return resizedImageData;
@@ -34,8 +34,7 @@ namespace SyvoLio.Droid.PlatformServices
 
         public byte[] ResizeImage(byte[] imageData, float resizeFactor)
         {
-            var img = this.ResizeImageAndroid(imageData, resizeFactor);
-            return img;
+            return this.ResizeImageAndroid(imageData, resizeFactor);
         }
 
         public byte[] ResizeImageAndroid(byte[] imageData, float resizeFactor)
