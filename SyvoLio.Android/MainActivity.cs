@@ -95,14 +95,14 @@ namespace SyvoLio.Droid
                 var masterPage = (MasterPage)Xamarin.Forms.Application.Current.MainPage;
                 if (masterPage.Detail is NavigationPage)
                 {
-                    var nav_Page = (NavigationPage)((MasterPage)masterPage).Detail;
+                    var nav_Page = (NavigationPage)masterPage.Detail;
                     if (nav_Page.CurrentPage is TabbarPage)
                     {
                         var page = nav_Page.CurrentPage as TabbarPage;
                         if ((page.CurrentPage as NavigationPage) != null)
                         {
-                            var nav_pege = (page.CurrentPage as NavigationPage).CurrentPage as ContentPage;
-                            if (nav_pege != null && (((nav_pege.Content as StackLayout) != null && (nav_pege.Content as StackLayout).Children[0] is FileClaimPage) || (nav_pege.Content is TranscationPage || nav_pege.Content is FileClaimPage || nav_pege.Content is MessagePage)))
+                            var contentPage = (page.CurrentPage as NavigationPage).CurrentPage as ContentPage;
+                            if (contentPage != null && (((contentPage.Content as StackLayout) != null && (contentPage.Content as StackLayout).Children[0] is FileClaimPage) || (contentPage.Content is TranscationPage || contentPage.Content is FileClaimPage || contentPage.Content is MessagePage)))
                             {
                                 page.CurrentPage = page.Children[0];
 
