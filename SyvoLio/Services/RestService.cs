@@ -51,8 +51,7 @@ namespace SyvoLio.Services
 
         async Task<string> GetAuthToken()
         {
-            var accessToken =  await SecureStorage.GetAsync("access_token");
-            return accessToken;
+            return await SecureStorage.GetAsync("access_token");
         }
 
         #region Home Screen
