@@ -31,7 +31,7 @@ namespace SyvoLio.Services
         LoginResult _result;
         OidcClient _client;
         private Lazy<HttpClient> _apiClient = new Lazy<HttpClient>(() => new HttpClient());
-        IUserDialogs _dialogsPointer;
+        IUserDialogs _userDialogs;
 
         public OpenIDOperation()
         {
@@ -55,7 +55,7 @@ namespace SyvoLio.Services
 
         public OpenIDOperation(INavigationService navigationService, IUserDialogs userDialogs, IRestService restService, IPageDialogService pageDialogService) : base(navigationService, restService, pageDialogService, userDialogs)
         {
-            _dialogsPointer = userDialogs;
+            _userDialogs = userDialogs;
             _client = new OpenIDOperation()._client;
         }
 
