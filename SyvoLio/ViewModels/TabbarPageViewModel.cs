@@ -627,7 +627,7 @@ namespace SyvoLio.ViewModels
                 {
                     page.UpdateBadge(selectedIndex);
                 }
-                if (Application.Current.MainPage is MasterPage masterPage1 && masterPage1.Detail is NavigationPage navigationPage1 && navigationPage1.CurrentPage is HomeDetailPage navigationPage2 && navigationPage1.RootPage is TabbarPage rootPage)
+                if (Application.Current.MainPage is MasterPage masterPage1 && masterPage1.Detail is NavigationPage navigationPage1 && navigationPage1.CurrentPage is HomeDetailPage && navigationPage1.RootPage is TabbarPage rootPage)
                 {
                     rootPage.UpdateBadge(selectedIndex);
                 }
