@@ -648,8 +648,7 @@ namespace SyvoLio.ViewModels
                 {
                     Console.WriteLine(e.StackTrace);
                     logger.Log(e, Category.Debug, Priority.None);
-                    var stackTrace = e.StackTrace;
-                    Crashes.TrackError(e, new Dictionary<string, string> { { "Where", "Inner" } }, ErrorAttachmentLog.AttachmentWithText(stackTrace, DateTime.Now.ToLongDateString()));
+                    Crashes.TrackError(e, new Dictionary<string, string> { { "Where", "Inner" } }, ErrorAttachmentLog.AttachmentWithText(e.StackTrace, DateTime.Now.ToLongDateString()));
                     Crashes.TrackError(e.InnerException);
                 }
                 if (LastSelectedIndex == 3)
@@ -719,8 +718,7 @@ namespace SyvoLio.ViewModels
             {
                 Console.WriteLine(e.StackTrace);
                 logger.Log(e, Category.Debug, Priority.None);
-                var stackTrace = e.StackTrace;
-                Crashes.TrackError(e, new Dictionary<string, string> { { "Where", "Outermost" } }, ErrorAttachmentLog.AttachmentWithText(stackTrace, DateTime.Now.ToLongDateString()));
+                Crashes.TrackError(e, new Dictionary<string, string> { { "Where", "Outermost" } }, ErrorAttachmentLog.AttachmentWithText(e.StackTrace, DateTime.Now.ToLongDateString()));
                 Crashes.TrackError(e.InnerException);
             }
         }
