@@ -1025,7 +1025,7 @@ namespace SyvoLio.ViewModels
                     responseofHomeDetails = await RestService.GetHomeDeatilsList(empID, false);
                     if (responseofHomeDetails.Status && responseofHomeDetails.Result != null)
                     {
-                        ExtensionUtility.usingMyAccount = responseofHomeDetails?.Result?.usingMyAccount ?? null;
+                        ExtensionUtility.usingMyAccount = responseofHomeDetails?.Result?.usingMyAccount;
                         if (!isEmployeeChanged)
                         {
                             Employers.Clear();
