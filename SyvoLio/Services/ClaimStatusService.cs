@@ -13,6 +13,6 @@ namespace SyvoLio.Services
         /// <summary>
         /// True when only the expense type and attachments are asked for.
         /// </summary>
-        public static bool? isOnlynfRedent { get; set; }
+        public static bool? IsOnlyExpenseTypeRequired { get; set; }
     }
 }

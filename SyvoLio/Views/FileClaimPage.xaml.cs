@@ -109,8 +109,8 @@ namespace SyvoLio.Views
                 if (
                   (planPicker.SelectedItem == null
                   || planPicker.SelectedIndex == 0) &&
-                   !(ClaimStatusService.isOnlynfRedent.HasValue
-                 && ClaimStatusService.isOnlynfRedent.Value == true)
+                   !(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                 && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true)
                  )
                 {
                     frm_Plans.BorderColor = Color.Red;
@@ -123,8 +123,8 @@ namespace SyvoLio.Views
                    )
                 {
                     frm_Amount.BorderColor = Color.Red;
-                    if (!(ClaimStatusService.isOnlynfRedent.HasValue
-                 && ClaimStatusService.isOnlynfRedent.Value == true))
+                    if (!(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                 && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true))
                     {
                         lbl_AmountValidation.Text = AppResources.Please_enter_valid_amount;
                         lbl_AmountValidation.IsVisible = true;
@@ -133,15 +133,15 @@ namespace SyvoLio.Views
                 else if (amountEntry.Text == null || amountEntry.Text == AppResources.Dollar_symbol || amount == "0.00" || amount == "0")
                 {
                     frm_Amount.BorderColor = Color.Red;
-                    if (!(ClaimStatusService.isOnlynfRedent.HasValue
-                  && ClaimStatusService.isOnlynfRedent.Value == true))
+                    if (!(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                  && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true))
                     {
                         lbl_AmountValidation.Text = AppResources.Amount_validation;
                         lbl_AmountValidation.IsVisible = true;
                     }
                 }
-                if (!(ClaimStatusService.isOnlynfRedent.HasValue
-                 && ClaimStatusService.isOnlynfRedent.Value == true))
+                if (!(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                 && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true))
                 {
                     frm_fromDate.BorderColor = frm_toDate.BorderColor = (Color)Application.Current.Resources["FrameBorderColor"];
                     lbl_DateValidation.IsVisible = false;
@@ -176,8 +176,8 @@ namespace SyvoLio.Views
 
 
                 // Dependet text validation
-                if (!(ClaimStatusService.isOnlynfRedent.HasValue
-                  && ClaimStatusService.isOnlynfRedent.Value == true)
+                if (!(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                  && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true)
                     )
                 {
                     if (string.IsNullOrWhiteSpace(providerEntry.Text))
@@ -195,8 +195,8 @@ namespace SyvoLio.Views
                         providerListView.IsVisible = false;
                     }
                 }
-                if (!(ClaimStatusService.isOnlynfRedent.HasValue
-                  && ClaimStatusService.isOnlynfRedent.Value == true)
+                if (!(ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                  && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true)
                     )
                 {
                     if (paymentPicker.SelectedItem == null
@@ -218,8 +218,8 @@ namespace SyvoLio.Views
 
                 if (BindingContext is TabbarPageViewModel viewModel)
                 {
-                    if (ClaimStatusService.isOnlynfRedent.HasValue
-                        && ClaimStatusService.isOnlynfRedent.Value == true)
+                    if (ClaimStatusService.IsOnlyExpenseTypeRequired.HasValue
+                        && ClaimStatusService.IsOnlyExpenseTypeRequired.Value == true)
                     {
                         if (frm_claim.BorderColor == (Color)Application.Current.Resources["FrameBorderColor"]
                         && frm_payment.BorderColor == (Color)Application.Current.Resources["FrameBorderColor"]
