@@ -27,7 +27,7 @@ namespace SyvoLio.Views
             page = new TabbarPage();
             Detail = new NavigationPage(page) { BarBackgroundColor= (Color)App.Current.Resources["NavigationBarTextColor"] };
             
-            companyPicker.ItemsSource = page.tabbar;
+            companyPicker.ItemsSource = page.Employers;
 
             this.IsPresentedChanged += MasterPageChanged;
         }

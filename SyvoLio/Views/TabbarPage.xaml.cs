@@ -18,7 +18,7 @@ namespace SyvoLio.Views
         /// <summary>
         /// The employer names the menu's company picker lists.
         /// </summary>
-        public IList tabbar => (BindingContext as TabbarPageViewModel)?.Employers;
+        public IList Employers => (BindingContext as TabbarPageViewModel)?.Employers;
 
         protected override void OnAppearing()
         {
